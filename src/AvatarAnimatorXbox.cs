@@ -9,7 +9,6 @@ using SynapseGaming.LightingSystem.Rendering;
 using Microsoft.Xna.Framework.Design;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 

@@ -40,7 +40,7 @@ namespace AskMyAvatar
             base.Initialize(askmyavatar, avatar_manager);
             // Relative to the title's working folder, so the names file has to be deployed under
             // Content\AvatarNames.
-            NAMES_FULL_PATH = @"Content\" + NAMES_FOLDER_NAME + @"\" + NAMES_FILE_NAME;
+            NAMES_FULL_PATH = System.IO.Path.Combine("Content", NAMES_FOLDER_NAME, NAMES_FILE_NAME);
             Reset();
         }
 
@@ -166,7 +166,7 @@ namespace AskMyAvatar
             bool use_default_avatars = true;
 
 
-            if (mAvatarManagerBase.mAvatars.Count >= MAX_AVATARS_AT_ONE_TIME)
+            if (mAvatarManagerBase.mAvatars.Count >= Globals.MAX_AVATARS)
             {
                 use_default_avatars = false;
             }
@@ -213,7 +213,7 @@ namespace AskMyAvatar
         {
             // Once every slot is full, the name lists are dropped and a garbage collection is
             // requested, because the names are no longer needed.
-            if (mAvatarManagerBase.mAvatars.Count == MAX_AVATARS_AT_ONE_TIME)
+            if (mAvatarManagerBase.mAvatars.Count == Globals.MAX_AVATARS)
             {
                 mAvatarLoadingState = eAvatarLoadingState.AVATAR_LOADING_STATE__DONE;
                 mAvatarsHaveBeenLoaded = true;
@@ -237,7 +237,7 @@ namespace AskMyAvatar
             if (mAvatarLoadingState == eAvatarLoadingState.AVATAR_LOADING_STATE__DONE)
                 return;
 
-            if (mAvatarLoadingState == eAvatarLoadingState.AVATAR_LOADING_STATE__INACTIVE)
+            if (mAvatarLoadingState == eAvatarLoadingState.AVATAR_LOADING_STATE__NOT_STARTED)
                 return;
             if (mAvatarLoadingState == eAvatarLoadingState.AVATAR_LOADING_STATE__WAITING_FOR_LOAD)
                 return;
@@ -403,7 +403,7 @@ namespace AskMyAvatar
         private void Async_LoadFriendsAvatarDescription(System.IAsyncResult result)
         {
             // Drops results that arrive after loading has been reset to INACTIVE.
-            if (mAvatarLoadingState == eAvatarLoadingState.AVATAR_LOADING_STATE__INACTIVE)
+            if (mAvatarLoadingState == eAvatarLoadingState.AVATAR_LOADING_STATE__NOT_STARTED)
                 return;
 
             string users_name = mCurrentFriendsName;
@@ -430,7 +430,7 @@ namespace AskMyAvatar
 
             // The avatar is appended at the end of the list, not at mCurrentAvatarIndexLoading.
             // The slot count is checked again because the request ran asynchronously.
-            if (mAvatarManagerBase.mAvatars.Count < MAX_AVATARS_AT_ONE_TIME)
+            if (mAvatarManagerBase.mAvatars.Count < Globals.MAX_AVATARS)
             {
                 LoadAvatar(mAvatarManagerBase.mAvatars.Count, avatarDescription, position, rotation, users_name);
             }

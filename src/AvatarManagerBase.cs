@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Net;
-using AvatarCustomAnimationSample;
 using SynapseGaming.LightingSystem.Core;
 using SynapseGaming.LightingSystem.Rendering;
 
@@ -23,6 +22,7 @@ namespace AskMyAvatar
     private AskMyAvatarGame askmyavatar_game;
 
     public const int INVALID_AVATAR_INDEX = -1;
+    public const string BAD_SPACE = "\u00A0"; // the non-breaking space QuestionManager also replaces
 
     /// <summary>
     /// data per avatar

@@ -365,7 +365,7 @@ namespace AskMyAvatar
             //Background
             float background_x = pos_x - 30.0f;
             float background_y = 30.0f;
-            Color background_color = new Color(255, 255, 255, BACKGROUND_TRANSPARENCY);
+            Color background_color = new Color(255, 255, 255, (int)BACKGROUND_TRANSPARENCY);
             sprite_batch.Draw(this.mFadeToBlackTexture, new Vector2(background_x, background_y), null, background_color, 0.0f, new Vector2(0.0f, 0.0f), BACKGROUND_SCALE, SpriteEffects.None, 0.0f);
 
             //Title

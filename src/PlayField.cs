@@ -8,24 +8,13 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Storage;
-using DPSFHelper;
 using System.IO;
 using SynapseGaming.LightingSystem;
 using SynapseGaming.LightingSystem.Core;
-using SynapseGaming.LightingSystem.Effects;
-using SynapseGaming.LightingSystem.Input;
 using SynapseGaming.LightingSystem.Rendering;
-using SynapseGaming.LightingSystem.Editor;
-using SynapseGaming.LightingSystem.Physics;
-using SynapseGaming.LightingSystem.Utilities;
-using SynapseGaming.LightingSystem.Game_Systems;
-using SynapseGaming.LightingSystem.Algorithms;
 using SynapseGaming.LightingSystem.Collision;
 using SynapseGaming.LightingSystem.Collision.Controllers;
-using EasyStorage;
 using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Avatar;
 
 namespace AskMyAvatar
 {

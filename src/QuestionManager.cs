@@ -65,7 +65,7 @@ namespace AskMyAvatar
         {
             AskMyAvatarGame = askmyavatar;
 
-            DEFINITIONS_FULL_PATH = "Content\\" + QuestionManager.QUESTIONS_FOLDER_NAME + "\\" + QUESTIONS_FILE_NAME;
+            DEFINITIONS_FULL_PATH = System.IO.Path.Combine("Content", QuestionManager.QUESTIONS_FOLDER_NAME, QUESTIONS_FILE_NAME);
 
             mNoMoreQuestionsToView = false;
 
@@ -98,6 +98,9 @@ namespace AskMyAvatar
             int a_mapped_array_index = RNG.GetRandomInt(0, mQuestionsAvailable.Count - 1);
 
             question_index = mQuestionsAvailable[a_mapped_array_index];
+            // The debug menu's Force Question asks its question in place of the random one.
+            if (this.AskMyAvatarGame.mDebugMenu.mForceQuestionIndex > -1)
+                question_index = this.AskMyAvatarGame.mDebugMenu.mForceQuestionIndex;
             SetQuestionState(question_index, eQuestionState.QUESTION_STATE__DISPLAYED);
 
             return BuildQuestionMessage(question_index, true, true);

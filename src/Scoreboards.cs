@@ -395,7 +395,7 @@ namespace AskMyAvatar
             // Figure out a random string of information
             for (int index = 0; index < 501; index++)
             {
-                int intToUse = (int)QuestionManager.eQuestionState.QUESTION_STATE__UNANSWERED;
+                int intToUse = (int)QuestionManager.eQuestionState.QUESTION_STATE__NOT_DISPLAYED;
 
                 float randValueToTest = RNG.GetRandomFloat(0.0f, 1.0f);
 
@@ -405,7 +405,7 @@ namespace AskMyAvatar
                 }
                 else if (randValueToTest < 0.5f)
                 {
-                    intToUse = (int)QuestionManager.eQuestionState.QUESTION_STATE__UNANSWERED;
+                    intToUse = (int)QuestionManager.eQuestionState.QUESTION_STATE__NOT_DISPLAYED;
                 }
                 else if (randValueToTest < 0.75f)
                 {
@@ -413,7 +413,7 @@ namespace AskMyAvatar
                 }
                 else
                 {
-                    intToUse = (int)QuestionManager.eQuestionState.QUESTION_STATE__SKIPPED;
+                    intToUse = (int)QuestionManager.eQuestionState.QUESTION_STATE__DISPLAYED;
                 }
 
                 randomInfoString += intToUse;
@@ -1302,7 +1302,7 @@ namespace AskMyAvatar
         void DrawBackground(SpriteBatch sprite_batch)
         {
             //***Background Image ***
-            Color color = new Color(255, 255, 255, BACKGROUND_TRANSPARENCY);
+            Color color = new Color(255, 255, 255, (int)BACKGROUND_TRANSPARENCY);
 
             sprite_batch.Draw(mFadeToBlackTexture, new Vector2(BACKGROUND_POS_X, BACKGROUND_POS_Y), 
                 null, color, 0, new Vector2(0, 0), BACKGROUND_SCALE, SpriteEffects.None, 0);

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SynapseGaming.LightingSystem.Core;
-using SynapseGaming.LightingSystem.Physics;
 using Microsoft.Xna.Framework.Content;
 using SynapseGaming.LightingSystem.Rendering;
 

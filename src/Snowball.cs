@@ -13,16 +13,8 @@ using DPSF;
 using DPSF.ParticleSystems;
 
 using SynapseGaming.LightingSystem.Core;
-using SynapseGaming.LightingSystem.Lights;
 using SynapseGaming.LightingSystem.Rendering;
-using SynapseGaming.LightingSystem.Effects;
-using SynapseGaming.LightingSystem.Effects.Techniques;
-using SynapseGaming.LightingSystem.Shadows;
-using SynapseGaming.LightingSystem.Editor;
 using SynapseGaming.LightingSystem.Collision;
-using SynapseGaming.LightingSystem.Editor.Options;
-using SynapseGaming.LightingSystem.Physics;
-using SynapseGaming.LightingSystem.Helper;
 
 namespace AskMyAvatar
 {
