@@ -47,7 +47,8 @@ namespace AskMyAvatar
         public static int gScreenSize_Width = 1280;
         public static int gScreenSize_Height = 720;
         public static int SCREEN_WIDTH_CENTER = 640;
-        public static Matrix msWorldMatrix = Matrix.CreateScale(Globals.WORLD_SCALE_MULTIPLIER);
+        // The hot square and snowball meshes stand WORLD_SCALE_MULTIPLIER times larger than the world.
+        public static Matrix msWorldMatrix = Matrix.CreateScale(1.0f / Globals.WORLD_SCALE_MULTIPLIER);
         private static bool msIsPlayerAllowedToSeeDetailedOnlineInfo = false;
         //
         /////////////////////////////////////////////////////////////////
@@ -82,6 +83,7 @@ namespace AskMyAvatar
         public bool mScoresAlreadyLoadedAtPressStartScreen;
         public bool mAvatarsNeedToBeLoaded;
         public bool mPressStartPressed;
+        public bool mPressStartSignedIn;
         public float _garbageAverageCreatedPerUpdateInKB;
         //
         private Actions mGameState = Actions.GAMESTATE_INVALID;
@@ -152,7 +154,6 @@ namespace AskMyAvatar
             mSkyboxManager.Initialize(this);
             mWeatherManager = new WeatherManager();
             mWeatherManager.Initialize(this);
-            mEnvironment.Initialize(this, mEnvironmentManager);
             Initialize_Scores();
             //
             base.Initialize();
@@ -192,8 +193,11 @@ namespace AskMyAvatar
             mAvatarManager.LoadContent_InGame();
             //
             DisplayWhatsBeingLoaded("Load the Park");
-            mEnvironment.LoadEnvironment_1(this, game_time);
+            // The park links its objects into the play field's parts, so the play field comes
+            // first, on the player collider the scene starts with.
             mPlayField.Initialize(this, mSceneInterface, "", msWorldMatrix);
+            mEnvironmentManager.mEnvironment_1.LoadEnvironment_1(this, game_time);
+            Initialize_AvatarDialog();
             //
             mGlobalAssetsLoaded = true;
             mWhatsBeingLoaded = "";
@@ -207,6 +211,7 @@ namespace AskMyAvatar
             mWeatherManager.UnloadContent();
             mSkyboxManager.UnloadContent();
             mOnlineManager.UnloadContent();
+            Unload_Scene();
             mContentRepository.Unload();
         }
         //
@@ -285,8 +290,15 @@ namespace AskMyAvatar
                 return;
             }
             //
-            // Once signed in and the player's scores are loaded the main menu follows.
-            if (mOnlineManager.mSignInRequired == false && mScoresAlreadyLoadedAtPressStartScreen)
+            // Once signed in, the player's avatar loads; with the player's scores loaded too the
+            // main menu follows.
+            if (mOnlineManager.mSignInRequired == false && mPressStartSignedIn == false)
+            {
+                mPressStartSignedIn = true;
+                mAvatarManager.PressStartActivated();
+                mPlayField.PressStartActivated();
+            }
+            if (mPressStartSignedIn && mScoresAlreadyLoadedAtPressStartScreen)
             {
                 mGameTransitioners.TransitionFromPressStartScreenToMainMenu(game_time);
             }
@@ -300,8 +312,6 @@ namespace AskMyAvatar
             FlushKeyboardAndController();
             //
             mOnlineManager.PressStartActivated();
-            mAvatarManager.PressStartActivated();
-            mPlayField.PressStartActivated();
         }
         //
         private void UpdateLoadingScreen(GameTime game_time)
@@ -310,7 +320,7 @@ namespace AskMyAvatar
                 return;
             //
             // Does nothing when the park is already loaded.
-            mEnvironment.LoadEnvironment_1(this, game_time);
+            mEnvironmentManager.mEnvironment_1.LoadEnvironment_1(this, game_time);
             mGameTransitioners.TransitionFromMainMenuToGame(game_time);
         }
         //
@@ -320,8 +330,7 @@ namespace AskMyAvatar
             //
             if (IsFadingToBlack() == false && IsDebugMenuActive() == false
                 && IsConfirmationDialogEnabled() == false && IsMessageDialogEnabled() == false
-                && mPauseMenu.IsEnabled() == false
-                && (KeyWasJustPressed(Keys.Escape) || ButtonWasJustPressed(Buttons.Start)))
+                && (KeyWasJustPressed(Keys.Escape) || (mPauseMenu.IsEnabled() == false && ButtonWasJustPressed(Buttons.Start))))
             {
                 mPauseMenu.Toggle(game_time);
                 FlushKeyboardAndController();
@@ -359,7 +368,7 @@ namespace AskMyAvatar
             //
             if (mGameState == Actions.GAMESTATE_GAME)
             {
-                mSkyboxManager.RenderSky(mSceneInterface, mGraphics);
+                mSkyboxManager.RenderSky(GetSceneState(), mGraphics);
             }
             //
             mcSpriteBatch.Begin();
@@ -386,6 +395,7 @@ namespace AskMyAvatar
                     mHUD.DrawText(mcSpriteBatch);
                     mPauseMenu.DrawText(mGraphics, mcSpriteBatch);
                     DrawDebugLine(mcSpriteBatch);
+                    DrawCollisionBoxes(mcSpriteBatch);
                     break;
                 default:
                     break;
@@ -690,6 +700,7 @@ namespace AskMyAvatar
             mFadeToBlackSystem.Init();
             mGameState = Actions.GAMESTATE_PRESS_START_SCREEN;
             mPressStartPressed = false;
+            mPressStartSignedIn = false;
         }
         //
         public void EXIT_GAME()

@@ -17,15 +17,15 @@ namespace AskMyAvatar
 
         /////////////////////////////////////////////////////////////////////////
         //
-        // after the fonts are loaded and mPlayField is initialized (AvatarDialog reads
-        // mcFont_12 and the question manager)
+        // in Initialize; the avatar dialog is joined to the game here and initialized by
+        // Initialize_AvatarDialog
         //
         public void Initialize_Dialogs()
         {
             mFeaturesInterface = new FeaturesInterface();
             mFeaturesInterface.Initialize(this);
             mAvatarDialog = new AvatarDialog();
-            mAvatarDialog.Initialize(this);
+            mAvatarDialog.AskMyAvatarGame = this;
             mMessageDialog = new MessageDialog();
             mMessageDialog.Initialize(this);
             mStatsDialog = new StatsDialog();
@@ -34,6 +34,18 @@ namespace AskMyAvatar
             mConfirmationDialog.Initialize(this);
         } // end function Initialize_Dialogs
 
+        //
+        // after mPlayField.Initialize, with the fonts loaded: AvatarDialog keeps the question
+        // manager and mcFont_12
+        //
+        public void Initialize_AvatarDialog()
+        {
+            mAvatarDialog.Initialize(this);
+        } // end function Initialize_AvatarDialog
+
+        //
+        // after the fonts are loaded (ButtonsUI sizes its labels with them)
+        //
         public void LoadContent_Dialogs()
         {
             mFeaturesInterface.LoadContent();
@@ -44,7 +56,7 @@ namespace AskMyAvatar
         } // end function LoadContent_Dialogs
 
         //
-        // every frame of the game state
+        // every frame, in every state (the main menu raises the question-submitted thanks)
         //
         public void Update_Dialogs(GameTime game_time)
         {

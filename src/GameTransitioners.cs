@@ -129,6 +129,7 @@ namespace AskMyAvatar
         {
             AskMyAvatarGame.SetGameState(AskMyAvatarGame.Actions.GAMESTATE_PRESS_START_SCREEN);
             AskMyAvatarGame.mPressStartPressed = false;
+            AskMyAvatarGame.mPressStartSignedIn = false;
             AskMyAvatarGame.mPlayField.SetPlayFieldStateReady();
         }
         //

@@ -165,6 +165,19 @@ namespace AskMyAvatar.Tests
             Assert.False(audio.IsPlaying(AudioManager.MUSIC_CUE));
         }
 
+        // PlayField calls this as the player walks; it sounds at the audio camera.
+        [Fact]
+        public void Audio_FootstepsPlayWhileThePlayerWalks()
+        {
+            AskMyAvatarGame game = NewGame();
+            game.camera = new Camera();
+            game.LoadContent_Audio();
+            game.mcAudioManager.PlayPlayerFootstepsAudio();
+            game.Update_Audio();
+            Assert.True(game.mcAudioManager.IsPlaying(AudioManager.FOOTSTEPS_CUE));
+            game.mcAudioManager.StopAllAudio();
+        }
+
         private class PlainEmitter : IAudioEmitter
         {
             public Vector3 Position { get { return Vector3.Zero; } }
