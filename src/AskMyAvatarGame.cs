@@ -295,6 +295,7 @@ namespace AskMyAvatar
             if (mOnlineManager.mSignInRequired == false && mPressStartSignedIn == false)
             {
                 mPressStartSignedIn = true;
+                mAvatarManager.mAvatarLoader.ResetAndLoadContent();
                 mAvatarManager.PressStartActivated();
                 mPlayField.PressStartActivated();
             }
@@ -392,10 +393,10 @@ namespace AskMyAvatar
                 case Actions.GAMESTATE_GAME:
                     mAvatarManager.DrawText(mcSpriteBatch);
                     mPlayField.DrawText(mcSpriteBatch);
-                    mHUD.DrawText(mcSpriteBatch);
-                    mPauseMenu.DrawText(mGraphics, mcSpriteBatch);
                     DrawDebugLine(mcSpriteBatch);
                     DrawCollisionBoxes(mcSpriteBatch);
+                    mHUD.DrawText(mcSpriteBatch);
+                    mPauseMenu.DrawText(mGraphics, mcSpriteBatch);
                     break;
                 default:
                     break;
