@@ -192,7 +192,6 @@ namespace AskMyAvatar
             mAvatarManager.LoadContent_Global();
             mAvatarManager.LoadContent_InGame();
             //
-            DisplayWhatsBeingLoaded("Load the Park");
             // The park links its objects into the play field's parts, so the play field comes
             // first, on the player collider the scene starts with.
             mPlayField.Initialize(this, mSceneInterface, "", msWorldMatrix);
