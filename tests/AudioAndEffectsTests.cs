@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using Microsoft.Xna.Framework;
@@ -27,21 +26,9 @@ namespace AskMyAvatar.Tests
             return game;
         }
 
-        // the game's build output, where the built animations are
-        private static string GameContentDirectory()
-        {
-            DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "AskMyAvatar.csproj")))
-            {
-                dir = dir.Parent;
-            }
-            string config = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
-            return Path.Combine(dir.FullName, "bin", config, "net8.0", "Content");
-        }
-
         private static CustomAvatarAnimationPlayer LoadAnimation(string name)
         {
-            ContentManager content = new ContentManager(new GameServiceContainer(), GameContentDirectory());
+            ContentManager content = new ContentManager(new GameServiceContainer(), TestGame.ContentDirectory());
             CustomAvatarAnimationData data = content.Load<CustomAvatarAnimationData>("AvatarAnimations/Xbox/" + name);
             return new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
         }

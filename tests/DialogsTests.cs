@@ -21,7 +21,6 @@ namespace AskMyAvatar.Tests
         private const int NUM_QUESTIONS = 10;
         private const int AVATAR = 1;
         private const int QUESTION = 2;
-        private static readonly GameTime FRAME = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1.0 / 60.0));
 
         public void Dispose()
         {
@@ -33,8 +32,7 @@ namespace AskMyAvatar.Tests
         // animations.
         private static AskMyAvatarGame NewGame()
         {
-            AskMyAvatarGame game = (AskMyAvatarGame)FormatterServices.GetUninitializedObject(typeof(AskMyAvatarGame));
-            game.Initialize_Scene();
+            AskMyAvatarGame game = TestGame.NewScene();
             game.Initialize_Dialogs();
             game.mPauseMenu = new PauseMenu();
             game.mFadeToBlackSystem = new FadeToBlackSystem();
@@ -66,9 +64,8 @@ namespace AskMyAvatar.Tests
             game.mMainMenu.mScoreboards.AskMyAvatarGame = game;
             game.mMainMenu.mScoreboards.CreateScores();
 
-            // the built animations, in the game's build output (found as the audio tests find it)
-            string content_dir = (string)typeof(AudioAndEffectsTests).GetMethod("GameContentDirectory", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
-            game.mContentRepository = new ContentManager(new GameServiceContainer(), content_dir);
+            // the built animations, in the game's build output
+            game.mContentRepository = new ContentManager(new GameServiceContainer(), TestGame.ContentDirectory());
             game.mAvatarManager = new AvatarManagerXbox();
             game.mAvatarManager.AskMyAvatarGame = game;
             for (int i = 0; i <= AVATAR; i++)
@@ -85,18 +82,10 @@ namespace AskMyAvatar.Tests
             return game;
         }
 
-        // One frame of input as the game reads it: the keys held now, against the last frame's.
-        private static void Keys_Down(AskMyAvatarGame game, params Keys[] keys)
-        {
-            FieldInfo current = typeof(AskMyAvatarGame).GetField("mKeyboardState", BindingFlags.Instance | BindingFlags.NonPublic);
-            typeof(AskMyAvatarGame).GetField("mKeyboardState_Previous", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(game, current.GetValue(game));
-            current.SetValue(game, new KeyboardState(keys));
-        }
-
         private static void Frame(AskMyAvatarGame game, params Keys[] keys)
         {
-            Keys_Down(game, keys);
-            game.Update_Dialogs(FRAME);
+            TestGame.KeysDown(game, keys);
+            game.Update_Dialogs(TestGame.FRAME);
         }
 
         // Snowball's "You've hit Everyone!": the key press that raised it does not close it, the
@@ -105,9 +94,9 @@ namespace AskMyAvatar.Tests
         public void MessageDialog_StaysUpUntilThePlayerConfirms()
         {
             AskMyAvatarGame game = NewGame();
-            Keys_Down(game, Keys.Enter);
+            TestGame.KeysDown(game, Keys.Enter);
             game.EnableMessageDialog("You've hit\nEveryone!", "CONGRATS!");
-            game.Update_Dialogs(FRAME);
+            game.Update_Dialogs(TestGame.FRAME);
             Assert.True(game.IsMessageDialogEnabled());
             Frame(game, Keys.Enter);
             Frame(game);
@@ -135,9 +124,9 @@ namespace AskMyAvatar.Tests
             Assert.Equal(2, count);
 
             game.mPlayField.mQuestionManager.SetQuestionState(QUESTION, QuestionManager.eQuestionState.QUESTION_STATE__RESPONSE_YES);
-            Keys_Down(game, Keys.Y);
+            TestGame.KeysDown(game, Keys.Y);
             game.EnableStatsDialog(AVATAR, true);
-            game.Update_Dialogs(FRAME);
+            game.Update_Dialogs(TestGame.FRAME);
             Assert.True(game.IsStatsDialogEnabled());
             Assert.Contains("2 players answered YES", game.mStatsDialog.mMessageText);
             Assert.Contains(percent + "%", game.mStatsDialog.mMessageText);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
@@ -22,13 +21,6 @@ namespace AskMyAvatar.Tests
     {
         private static readonly TimeSpan FRAME = TimeSpan.FromSeconds(1.0 / 60.0);
         private static readonly GameTime FRAME_TIME = new GameTime(TimeSpan.Zero, FRAME);
-
-        private static AskMyAvatarGame NewGame()
-        {
-            AskMyAvatarGame game = (AskMyAvatarGame)FormatterServices.GetUninitializedObject(typeof(AskMyAvatarGame));
-            game.Initialize_Scene();
-            return game;
-        }
 
         private class CollisionRecord
         {
@@ -57,27 +49,19 @@ namespace AskMyAvatar.Tests
             return record;
         }
 
-        private static void RunScene(AskMyAvatarGame game, float seconds)
-        {
-            for (float t = 0.0f; t < seconds; t += (float)FRAME.TotalSeconds)
-            {
-                game.mSceneInterface.Update(FRAME_TIME);
-            }
-        }
-
         // AvatarManagerBase keeps an avatar's collider one unit above the avatar's root;
         // Snowball.OnSnowballCollision counts the hit by the collidee being that AvatarCollider.
         [Fact]
         public void ThrownSnowball_HitsTheColliderOfTheAvatarItFliesAt()
         {
-            AskMyAvatarGame game = NewGame();
+            AskMyAvatarGame game = TestGame.NewScene();
             AvatarCollider avatar_collider = new AvatarCollider();
             avatar_collider.World = Matrix.CreateTranslation(new Vector3(40.0f, 1.0f, -34.0f));
             game.mSceneInterface.ObjectManager.Submit(avatar_collider);
             SnowballCollider snowball = new SnowballCollider();
 
             CollisionRecord record = Throw(game, snowball, new Vector3(40.0f, 0.0f, -29.5f), Vector3.Forward);
-            RunScene(game, 1.0f);
+            TestGame.RunScene(game, 1.0f);
 
             Assert.Same(snowball, record.mCollider);
             Assert.Same(avatar_collider, record.mCollidee);
@@ -88,17 +72,17 @@ namespace AskMyAvatar.Tests
         [Fact]
         public void ThrownSnowball_FliesAtForceOverMassAndLandsWithNoCollidee()
         {
-            AskMyAvatarGame game = NewGame();
+            AskMyAvatarGame game = TestGame.NewScene();
             SnowballCollider snowball = new SnowballCollider();
             CollisionRecord record = Throw(game, snowball, new Vector3(40.0f, 0.0f, -29.5f), Vector3.Left);
             Vector3 start = snowball.World.Translation;
 
-            RunScene(game, (float)FRAME.TotalSeconds);
+            TestGame.RunScene(game, (float)FRAME.TotalSeconds);
             float speed = 950.0f / snowball.Mass * (float)FRAME.TotalSeconds;
             Assert.Equal(start.X - speed * (float)FRAME.TotalSeconds, snowball.World.Translation.X, 3);
             Assert.Equal(0, record.mCount);
 
-            RunScene(game, 2.0f);
+            TestGame.RunScene(game, 2.0f);
             Assert.Equal(1, record.mCount);
             Assert.Null(record.mCollidee);
             Assert.Equal(snowball.Height / 2.0f, snowball.World.Translation.Y, 3);
@@ -111,7 +95,7 @@ namespace AskMyAvatar.Tests
         [Fact]
         public void Snowball_PassesObjectsWithoutCollisionAndHitsTheOthers()
         {
-            AskMyAvatarGame game = NewGame();
+            AskMyAvatarGame game = TestGame.NewScene();
             BoundingBox box = new BoundingBox(new Vector3(-0.5f, 0.0f, -0.5f), new Vector3(0.5f, 1.8f, 0.5f));
             SceneObject part = new SceneObject("Snowman_Scarf", box);
             part.World = Matrix.CreateTranslation(40.0f, 0.0f, -33.0f);
@@ -122,7 +106,7 @@ namespace AskMyAvatar.Tests
             game.mSceneInterface.ObjectManager.Submit(snowman);
 
             CollisionRecord record = Throw(game, new SnowballCollider(), new Vector3(40.0f, 0.0f, -29.5f), Vector3.Forward);
-            RunScene(game, 1.0f);
+            TestGame.RunScene(game, 1.0f);
 
             Assert.Same(snowman, record.mCollidee);
         }
@@ -140,7 +124,7 @@ namespace AskMyAvatar.Tests
         [Fact]
         public void ParkScene_PutsTheNamedObjectsInsideTheParkAwayFromTheStart()
         {
-            AskMyAvatarGame game = NewGame();
+            AskMyAvatarGame game = TestGame.NewScene();
             ContentManager content = new ContentManager(new GameServiceContainer(), SceneContentDirectory());
             ContentRepository repository = content.Load<ContentRepository>("Content_Scene_1");
 
@@ -171,7 +155,7 @@ namespace AskMyAvatar.Tests
         [Fact]
         public void Player_WalksRelativeToTheCameraAndStopsAtTheHardBounds()
         {
-            AskMyAvatarGame game = NewGame();
+            AskMyAvatarGame game = TestGame.NewScene();
             game.CreatePlayerCollider();
             PlayerCollider player = game.mPlayerCollider;
             Vector3 start = player.World.Translation;
@@ -196,7 +180,7 @@ namespace AskMyAvatar.Tests
         [Fact]
         public void Camera_FollowsThePlayerAndEasesTheFieldOfView()
         {
-            AskMyAvatarGame game = NewGame();
+            AskMyAvatarGame game = TestGame.NewScene();
             game.CreatePlayerCollider();
             Vector3 player_position = game.mPlayerCollider.World.Translation;
             game.camera.Position = new Vector3(player_position.X, 0.0f, player_position.Z - 1.0f);
@@ -226,7 +210,7 @@ namespace AskMyAvatar.Tests
         [Fact]
         public void FreeCam_FliesOnItsOwnAndFollowsThePlayerAgainWhenDisabled()
         {
-            AskMyAvatarGame game = NewGame();
+            AskMyAvatarGame game = TestGame.NewScene();
             game.CreatePlayerCollider();
             Vector3 place = game.mPlayerCollider.World.Translation;
             place.Y = Camera.LOOK_AT_HEIGHT;
