@@ -196,5 +196,35 @@ namespace AskMyAvatar.Tests
             Assert.Equal(7, question_index);
             Assert.Equal(QuestionManager.eQuestionState.QUESTION_STATE__DISPLAYED, questions.mQuestions[7].mState);
         }
+        // The answers counted from the player's entry in the score list: the tenth brings the
+        // milestone message, the ninth none.
+        [Fact]
+        public void TenthAnswer_BringsTheMilestoneMessage()
+        {
+            AskMyAvatarGame game = NewGame();
+            game.Initialize_AudioAndParticles();
+            game.LoadContent_Audio();
+            game.mOnlineManager.mSignedInPlayer = SignedInGamer.SignIn(PlayerIndex.One, "Tester");
+            typeof(OnlineManager).GetField("mSignedInGamerTag", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(game.mOnlineManager, "Tester");
+            QuestionManager questions = game.mPlayField.mQuestionManager;
+            try
+            {
+                for (int answered = 1; answered <= 10; answered++)
+                {
+                    questions.SetQuestionState(answered - 1, QuestionManager.eQuestionState.QUESTION_STATE__RESPONSE_YES);
+                    game.AddScoreToList();
+                    questions.SetQuestionToDone(AVATAR, TestGame.FRAME);
+                    Assert.Equal(answered == 10, game.IsMessageDialogEnabled());
+                }
+                Assert.Equal("CONGRATS!", game.mMessageDialog.mHeaderText);
+                Assert.Contains("10 questions", game.mMessageDialog.mMessageText);
+            }
+            finally
+            {
+                game.mcAudioManager.StopAllAudio();
+                FrameworkDispatcher.Update();
+                SignedInGamer.SignOut(PlayerIndex.One);
+            }
+        }
     }
 }

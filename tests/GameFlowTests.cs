@@ -152,25 +152,24 @@ namespace AskMyAvatar.Tests
             Assert.Equal(new int[] { 4, 5, 6 }, asked.OrderBy(index => index));
         }
 
-        // As QuestionManager wraps a question for the avatar dialog (450 wide in Font12, after
-        // its greeting line): the greeting's line break stays, every line fits, no word is lost.
-        // The font needs a graphics device: run under xvfb.
+        // As QuestionManager wraps a question for the avatar dialog (450 wide, after its
+        // greeting line): the greeting's line break stays, every line fits, no word is lost. The
+        // font is one of fixed 10-pixel glyphs, which needs no graphics device.
         [Fact]
         public void WordWrap_KeepsTheGreetingLineAndFitsEveryLineInTheWidth()
         {
-            using (AskMyAvatarGame game = new AskMyAvatarGame())
-            {
-                ((IGraphicsDeviceManager)game.mGraphics).CreateDevice();
-                SpriteFont font = new ContentManager(game.Services, TestGame.ContentDirectory()).Load<SpriteFont>("Fonts/Font12");
-                string text = "Hello Player,\nWould you rather build a snowman in the park with all of your friends or stay at home by the fire with a good book?";
+            List<char> characters = Enumerable.Range(32, 95).Select(c => (char)c).ToList();
+            List<Rectangle> glyphs = characters.Select(c => new Rectangle(0, 0, 10, 12)).ToList();
+            SpriteFont font = new SpriteFont(null, glyphs, glyphs, characters, 12, 0.0f,
+                characters.Select(c => new Vector3(0, 10, 0)).ToList(), '*');
+            string text = "Hello Player,\nWould you rather build a snowman in the park with all of your friends or stay at home by the fire with a good book?";
 
-                string wrapped = WordWrapper.WordWrap(text, 450, font);
-                string[] lines = wrapped.Split('\n');
-                Assert.Equal("Hello Player,", lines[0]);
-                Assert.True(lines.Length > 2, wrapped);
-                Assert.All(lines, line => Assert.True(font.MeasureString(line).X <= 450, line));
-                Assert.Equal(text.Replace('\n', ' '), wrapped.Replace('\n', ' '));
-            }
+            string wrapped = WordWrapper.WordWrap(text, 450, font);
+            string[] lines = wrapped.Split('\n');
+            Assert.Equal("Hello Player,", lines[0]);
+            Assert.True(lines.Length > 2, wrapped);
+            Assert.All(lines, line => Assert.True(font.MeasureString(line).X <= 450, line));
+            Assert.Equal(text.Replace('\n', ' '), wrapped.Replace('\n', ' '));
         }
     }
 }
