@@ -698,9 +698,7 @@ namespace AskMyAvatar
             }
             mDebugMenu.Disable();
             mFadeToBlackSystem.Init();
-            mGameState = Actions.GAMESTATE_PRESS_START_SCREEN;
-            mPressStartPressed = false;
-            mPressStartSignedIn = false;
+            mGameTransitioners.EnterPressStartScreen();
         }
         //
         public void EXIT_GAME()

@@ -125,7 +125,7 @@ namespace AskMyAvatar
             AskMyAvatarGame.mOnlineManager.SetSleepDurationTime_ForMenus();
         }
         //
-        private void EnterPressStartScreen()
+        public void EnterPressStartScreen()
         {
             AskMyAvatarGame.SetGameState(AskMyAvatarGame.Actions.GAMESTATE_PRESS_START_SCREEN);
             AskMyAvatarGame.mPressStartPressed = false;

@@ -15,7 +15,6 @@ namespace AskMyAvatar
     {
         /////////////////////////////////////////////////////////////////
         //
-        private const int FADE__MAIN_MENU_TO_LOADING = 4;
         private const int FADE__EXIT_GAME = 7;
         private const float MENU_TOP = 0.35f;
         private const int TEXT_LINE_CARRIAGE = 50;
@@ -98,15 +97,15 @@ namespace AskMyAvatar
             {
                 AskMyAvatarGame.FlushKeyboardAndController();
                 AskMyAvatarGame.mcAudioManager.Play3DCue("OptionSelection", AskMyAvatarGame.GetAudioCameraObject());
-                Select(lines[Math.Min(mCurrentLineSelected, lines.Length - 1)]);
+                Select(lines[Math.Min(mCurrentLineSelected, lines.Length - 1)], game_time);
             }
         } // end function Update(GameTime game_time)
         //
-        public void Select(string line)
+        public void Select(string line, GameTime game_time)
         {
             if (line == MENU_PLAY)
             {
-                AskMyAvatarGame.DoFadeToBlack(FADE__MAIN_MENU_TO_LOADING);
+                AskMyAvatarGame.mGameTransitioners.TransitionFromMainMenuToLoadingScreen(game_time);
             }
             else if (line == MENU_SCOREBOARDS)
             {
@@ -125,7 +124,7 @@ namespace AskMyAvatar
             {
                 AskMyAvatarGame.DoFadeToBlack(FADE__EXIT_GAME);
             }
-        } // end function Select(string line)
+        } // end function Select(string line, GameTime game_time)
         //
         public bool IsScoreboardsEnabled()
         {

@@ -106,7 +106,7 @@ namespace AskMyAvatar.Tests
             Guide.SimulateTrialMode = false;
             Assert.DoesNotContain(MainMenu.MENU_BUY_GAME, game.mMainMenu.GetMenuLines());
 
-            game.mMainMenu.Select(MainMenu.MENU_EXIT);
+            game.mMainMenu.Select(MainMenu.MENU_EXIT, TestGame.FRAME);
             Assert.True(game.IsFadingToBlack());
             Assert.False(game.mGameIsExiting);
             RunFadeUntil(game, () => game.mGameIsExiting);
