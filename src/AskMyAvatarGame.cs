@@ -95,6 +95,7 @@ namespace AskMyAvatar
         private KeyboardState mKeyboardState, mKeyboardState_Previous;
         private GamePadState mGamePadState, mGamePadState_Previous;
         private float mLeftStickRepeatTimer;
+        private bool mGuideWasVisible;
         private float mFESelectorTransparency = 255.0f;
         private float mFESelectorTime;
         private bool mShowFrameRate;
@@ -394,7 +395,10 @@ namespace AskMyAvatar
                     mPlayField.DrawText(mcSpriteBatch);
                     DrawDebugLine(mcSpriteBatch);
                     DrawCollisionBoxes(mcSpriteBatch);
-                    mHUD.DrawText(mcSpriteBatch);
+                    if (mDebugMenu.mDebugOption_DisableHUD == false)
+                    {
+                        mHUD.DrawText(mcSpriteBatch);
+                    }
                     mPauseMenu.DrawText(mGraphics, mcSpriteBatch);
                     break;
                 default:
@@ -566,6 +570,13 @@ namespace AskMyAvatar
             mGamePadState_Previous = mGamePadState;
             mKeyboardState = IsActive ? Keyboard.GetState() : new KeyboardState();
             mGamePadState = GamePad.GetState(mPlayerIndex);
+            //
+            // The key that closed a keyboard prompt of the Guide is not a new press for the game.
+            if (mGuideWasVisible)
+            {
+                FlushKeyboardAndController();
+            }
+            mGuideWasVisible = Guide.IsVisible;
             //
             if (mLeftStickRepeatTimer > 0.0f)
             {

@@ -402,7 +402,7 @@ namespace AskMyAvatar
         /// </summary>
         private void Async_LoadFriendsAvatarDescription(System.IAsyncResult result)
         {
-            // Drops results that arrive after loading has been reset to INACTIVE.
+            // Drops results that arrive after loading has been reset to NOT_STARTED.
             if (mAvatarLoadingState == eAvatarLoadingState.AVATAR_LOADING_STATE__NOT_STARTED)
                 return;
 

@@ -98,8 +98,9 @@ namespace AskMyAvatar
             int a_mapped_array_index = RNG.GetRandomInt(0, mQuestionsAvailable.Count - 1);
 
             question_index = mQuestionsAvailable[a_mapped_array_index];
-            // The debug menu's Force Question asks its question in place of the random one.
-            if (this.AskMyAvatarGame.mDebugMenu.mForceQuestionIndex > -1)
+            // The debug menu's Force Question asks its question in place of the random one, when
+            // the question list holds it.
+            if (this.AskMyAvatarGame.mDebugMenu.mForceQuestionIndex > -1 && this.AskMyAvatarGame.mDebugMenu.mForceQuestionIndex < mQuestions.Count)
                 question_index = this.AskMyAvatarGame.mDebugMenu.mForceQuestionIndex;
             SetQuestionState(question_index, eQuestionState.QUESTION_STATE__DISPLAYED);
 

@@ -72,9 +72,13 @@ namespace SynapseGaming.LightingSystem.Core
 
         private List<SceneEntity> mEntities = new List<SceneEntity>();
 
+        // an entity stands in the scene once, however often it is submitted
         public void Submit(SceneEntity entity)
         {
-            mEntities.Add(entity);
+            if (!mEntities.Contains(entity))
+            {
+                mEntities.Add(entity);
+            }
         } // end function Submit
 
         public void Remove(SceneEntity entity)

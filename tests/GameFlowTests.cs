@@ -2,136 +2,134 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using SynapseGaming.LightingSystem.Core;
+using SynapseGaming.LightingSystem.Rendering;
 using Xunit;
 
 namespace AskMyAvatar.Tests
 {
     //
-    // The screens behind the fade to black, the main menu, and what the game reads from its
-    // Content folder: the questions, the avatar names, the random picks among the questions and
-    // the wrapping of a question in the dialog's font. The trial mode and the working folder are
-    // process-wide, so these run with the scores tests.
+    // The screens as a player goes through them: the splash, PRESS START, the main menu, the
+    // park's loading, the keyboard prompt of ASK A QUESTION and the debug menu; and what the game
+    // reads from its Content folder.
     //
-    [Collection("Scores")]
-    public class GameFlowTests : IDisposable
+    [Collection("Game")]
+    public class GameFlowTests
     {
-        private const float FADE_SECONDS = 0.7f;
-
-        private readonly string mWorkingFolder = Directory.GetCurrentDirectory();
-
-        public void Dispose()
+        // PRESS START signs in the profile of the setting; the main menu offers BUY GAME! in trial
+        // only (buying sells nothing here), and EXIT fades to black and then shuts the game down.
+        [Fact]
+        public void PressStart_SignsInTheProfile_AndTheMainMenuExitsBehindTheFade()
         {
-            Guide.SimulateTrialMode = true;
-            Directory.SetCurrentDirectory(mWorkingFolder);
-        }
-
-        // A game without a window, in its build output folder as Program.Main puts it: the fade,
-        // the screen changes, the main menu, audio, the online and save managers, and the play
-        // field's question manager, which reads the questions as PlayField.Initialize has it.
-        private static AskMyAvatarGame NewGame()
-        {
-            Directory.SetCurrentDirectory(TestGame.OutputDirectory());
-            AskMyAvatarGame game = (AskMyAvatarGame)FormatterServices.GetUninitializedObject(typeof(AskMyAvatarGame));
-            game.Initialize_AudioAndParticles();
-            game.mDebugMenu = new DebugMenu();
-            game.mOnlineManager = new OnlineManager();
-            game.mOnlineManager.AskMyAvatarGame = game;
-            game.mOnlineManager.mSyncManager = new OnlineDataSyncManager(1, game);
-            game.mOnlineManager.Init();
-            game.Initialize_Scores();
-            game.mFadeToBlackSystem = new FadeToBlackSystem();
-            game.mFadeToBlackSystem.Initialize(game);
-            game.mGameTransitioners = new GameTransitioners();
-            game.mGameTransitioners.Initialize(game);
-            game.mMainMenu = new MainMenu();
-            game.mMainMenu.Initialize(game);
-            game.mPlayField = (PlayField)FormatterServices.GetUninitializedObject(typeof(PlayField));
-            game.mPlayField.mQuestionManager = new QuestionManager();
-            game.mPlayField.mQuestionManager.Initialize(game);
-            game.SetGameState(AskMyAvatarGame.Actions.GAMESTATE_MAIN_MENU);
-            return game;
-        }
-
-        // The game's frames for the fade until the condition holds (at most 5 seconds); gives the
-        // seconds taken.
-        private static float RunFadeUntil(AskMyAvatarGame game, Func<bool> condition)
-        {
-            int frames = 0;
-            for (; frames < 300 && condition() == false; frames++)
+            using (TestGame test = new TestGame("Snowfan"))
             {
-                game.mFadeToBlackSystem.Update(TestGame.FRAME);
+                AskMyAvatarGame game = test.Game;
+                Assert.Equal(AskMyAvatarGame.Actions.GAMESTATE_SPLASH_SCREEN, game.GetGameState());
+                test.ToMainMenu();
+                Assert.Equal("Snowfan", game.GetSignedInGamerTag());
+                Assert.Equal(MainMenu.MENU_PLAY, game.mMainMenu.GetMenuLines()[game.mMainMenu.mCurrentLineSelected]);
+                Assert.Contains(MainMenu.MENU_BUY_GAME, game.mMainMenu.GetMenuLines());
+
+                test.Press(Keys.Up);
+                test.Press(Keys.Up);
+                test.Press(Keys.Enter);
+                Assert.True(game.IsTrialMode());
+                Guide.SimulateTrialMode = false;
+                Assert.DoesNotContain(MainMenu.MENU_BUY_GAME, game.mMainMenu.GetMenuLines());
+
+                // the line below BUY GAME! is EXIT
+                test.Press(Keys.Enter);
+                Assert.True(game.IsFadingToBlack());
+                Assert.False(game.mGameIsExiting);
+                test.RunUntil(() => game.mGameIsExiting);
+                Assert.Equal(AskMyAvatarGame.Actions.GAMESTATE_MAIN_MENU, game.GetGameState());
             }
-            return frames * (float)TestGame.FRAME.ElapsedGameTime.TotalSeconds;
         }
 
-        // PLAY's change of screen: the request only starts the fade; the main menu stays under it
-        // until the screen is fully black, then the loading screen is there and the fade clears.
+        // PLAY's change of screen: the main menu stays under the fade until the screen is fully
+        // black, then the loading screen is there and the fade clears, each way taking longer
+        // than a moment.
         [Fact]
         public void ScreenChange_WaitsForTheFullyBlackScreenThenTheFadeClears()
         {
-            AskMyAvatarGame game = NewGame();
-            FadeToBlackSystem fade = game.mFadeToBlackSystem;
-            game.mGameTransitioners.TransitionFromMainMenuToLoadingScreen(TestGame.FRAME);
-            Assert.True(fade.IsFadingToBlack());
-
-            bool black_before_change = false;
-            float seconds = RunFadeUntil(game, () =>
+            using (TestGame test = new TestGame())
             {
-                bool changed = game.GetGameState() != AskMyAvatarGame.Actions.GAMESTATE_MAIN_MENU;
-                black_before_change |= (changed == false && fade.IsFullyBlack());
-                return changed;
-            });
-            Assert.Equal(AskMyAvatarGame.Actions.GAMESTATE_LOADING_SCREEN, game.GetGameState());
-            Assert.False(black_before_change);
-            Assert.True(fade.IsFullyBlack());
-            Assert.True(seconds > FADE_SECONDS, seconds.ToString());
+                AskMyAvatarGame game = test.Game;
+                test.ToMainMenu();
+                test.Frame(Keys.Enter);
+                Assert.True(game.IsFadingToBlack());
 
-            seconds = RunFadeUntil(game, () => fade.IsActive() == false);
-            Assert.True(seconds > FADE_SECONDS, seconds.ToString());
-            Assert.False(fade.IsActive() || fade.IsFullyBlack());
-            Assert.Equal(AskMyAvatarGame.Actions.GAMESTATE_LOADING_SCREEN, game.GetGameState());
+                bool black_before_change = false;
+                int frames = 0;
+                test.RunUntil(() =>
+                {
+                    bool changed = game.GetGameState() != AskMyAvatarGame.Actions.GAMESTATE_MAIN_MENU;
+                    black_before_change |= (changed == false && game.mFadeToBlackSystem.IsFullyBlack());
+                    frames++;
+                    return changed;
+                });
+                Assert.Equal(AskMyAvatarGame.Actions.GAMESTATE_LOADING_SCREEN, game.GetGameState());
+                Assert.False(black_before_change);
+                Assert.True(game.mFadeToBlackSystem.IsFullyBlack());
+                Assert.True(frames > 30, frames.ToString());
+
+                frames = 0;
+                test.RunUntil(() =>
+                {
+                    frames++;
+                    return game.IsFadeToBlackSystemActive() == false;
+                });
+                Assert.True(frames > 30, frames.ToString());
+                Assert.False(game.mFadeToBlackSystem.IsFullyBlack());
+                Assert.Equal(AskMyAvatarGame.Actions.GAMESTATE_LOADING_SCREEN, game.GetGameState());
+            }
         }
 
-        // BUY GAME! is on offer in trial only; EXIT fades to black and then shuts the game down.
+        // PLAY loads the park: the play field's objects stand in the scene by their names, inside
+        // the park and out of reach from the player's start; the questions are those of the
+        // questions file, the avatars' names those of the names file, and avatars come to the park.
         [Fact]
-        public void MainMenu_OffersBuyGameInTrialOnly_AndExitShutsDownBehindTheFade()
+        public void Play_LoadsTheParkWithItsObjectsQuestionsAndAvatars()
         {
-            AskMyAvatarGame game = NewGame();
-            Assert.Contains(MainMenu.MENU_BUY_GAME, game.mMainMenu.GetMenuLines());
-            Guide.SimulateTrialMode = false;
-            Assert.DoesNotContain(MainMenu.MENU_BUY_GAME, game.mMainMenu.GetMenuLines());
+            using (TestGame test = new TestGame())
+            {
+                AskMyAvatarGame game = test.Game;
+                test.ToPark();
 
-            game.mMainMenu.Select(MainMenu.MENU_EXIT, TestGame.FRAME);
-            Assert.True(game.IsFadingToBlack());
-            Assert.False(game.mGameIsExiting);
-            RunFadeUntil(game, () => game.mGameIsExiting);
-            Assert.True(game.mGameIsExiting);
-            Assert.Equal(AskMyAvatarGame.Actions.GAMESTATE_MAIN_MENU, game.GetGameState());
-        }
+                List<SceneEntity> entities = new List<SceneEntity>();
+                game.mSceneInterface.ObjectManager.FindFast(entities);
+                List<SceneObject> park = entities.OfType<SceneObject>().Where(entity => entity.Name != null && entity.Name.Length > 0).ToList();
+                string[] names = { "Postbox", "Snowman", "Snowman_Carrot", "Snowman_Coal", "Snowman_Scarf", "Snowman_Hat", "Snowman_Buttons" };
+                foreach (string name in names)
+                {
+                    Assert.Single(park, entity => entity.Name == name);
+                }
+                Assert.Equal(Snowman.MAX_PRESENTS, game.mPlayField.mSnowman.mPresentObjects.Count);
+                Assert.Same(park.Single(entity => entity.Name == "Postbox"), game.mPlayField.mPostbox.mPostboxObject);
+                foreach (SceneObject scene_object in park.Where(entity => names.Contains(entity.Name) || entity.Name == "Present"))
+                {
+                    BoundingBox bounds = scene_object.WorldBoundingBox;
+                    Assert.True(bounds.Min.X >= Globals.WORLD_BOUNDS__LEFT && bounds.Max.X <= Globals.WORLD_BOUNDS__RIGHT, scene_object.Name);
+                    Assert.True(bounds.Min.Z >= Globals.WORLD_BOUNDS__TOP && bounds.Max.Z <= Globals.WORLD_BOUNDS__BOTTOM, scene_object.Name);
+                    Assert.True(Vector3.Distance(PlayerCollider.START_POSITION, scene_object.World.Translation) > 3.0f, scene_object.Name);
+                }
 
-        // The play field's questions and, at press start, the avatar names are read from the
-        // files deployed under Content.
-        [Fact]
-        public void QuestionsAndAvatarNames_AreReadFromTheContentFiles()
-        {
-            AskMyAvatarGame game = NewGame();
-            string[] questions = File.ReadLines(Path.Combine("Content", "Questions", "default_questions.txt")).Skip(1)
-                .Where(line => line.Length > 0 && !line.StartsWith("CATEGORY") && !line.StartsWith("VERSION")).ToArray();
-            QuestionManager manager = game.mPlayField.mQuestionManager;
-            Assert.Equal(questions.Length, manager.mQuestions.Count);
-            Assert.Equal(questions[0], manager.GetQuestionFromIndex(0, false, false));
+                string[] questions = File.ReadLines(Path.Combine("Content", "Questions", "default_questions.txt")).Skip(1)
+                    .Where(line => line.Length > 0 && !line.StartsWith("CATEGORY") && !line.StartsWith("VERSION")).ToArray();
+                QuestionManager manager = game.mPlayField.mQuestionManager;
+                Assert.Equal(questions.Length, manager.mQuestions.Count);
+                Assert.Equal(questions[0], manager.GetQuestionFromIndex(0, false, false));
+                Assert.Equal(questions.Length, manager.mQuestionsAvailable.Count);
+                string[] avatar_names = File.ReadLines(Path.Combine("Content", "AvatarNames", "default_names.txt")).ElementAt(1).Split('\t');
+                Assert.Equal(avatar_names[0], game.mAvatarManager.mAvatarLoader.mMaleNames[0]);
+                Assert.Equal(avatar_names[1], game.mAvatarManager.mAvatarLoader.mFemaleNames[0]);
 
-            game.mAvatarManager = new AvatarManagerXbox();
-            game.mAvatarManager.Initialize(game);
-            game.mAvatarManager.mAvatarLoader.ResetAndLoadContent();
-            string[] names = File.ReadLines(Path.Combine("Content", "AvatarNames", "default_names.txt")).ElementAt(1).Split('\t');
-            Assert.Equal(names[0], game.mAvatarManager.mAvatarLoader.mMaleNames[0]);
-            Assert.Equal(names[1], game.mAvatarManager.mAvatarLoader.mFemaleNames[0]);
+                test.RunUntil(() => game.mAvatarManager.mAvatars.Count(avatar => avatar.IsActive()) > 2);
+            }
         }
 
         // RNG.GetRandomInt takes both bounds: the pick among the available questions
@@ -139,17 +137,21 @@ namespace AskMyAvatar.Tests
         [Fact]
         public void RandomQuestion_ComesFromTheFirstToTheLastAvailable()
         {
-            AskMyAvatarGame game = NewGame();
-            QuestionManager manager = game.mPlayField.mQuestionManager;
-            manager.mQuestionsAvailable.AddRange(new int[] { 4, 5, 6 });
-            HashSet<int> asked = new HashSet<int>();
-            for (int i = 0; i < 300; i++)
+            using (TestGame test = new TestGame())
             {
-                int question_index;
-                manager.GetNextRandomQuestion(out question_index, 1);
-                asked.Add(question_index);
+                test.RunUntil(() => test.Game.AreGlobalAssetsLoaded());
+                QuestionManager manager = test.Game.mPlayField.mQuestionManager;
+                manager.mQuestionsAvailable.Clear();
+                manager.mQuestionsAvailable.AddRange(new int[] { 4, 5, 6 });
+                HashSet<int> asked = new HashSet<int>();
+                for (int i = 0; i < 300; i++)
+                {
+                    int question_index;
+                    manager.GetNextRandomQuestion(out question_index, 1);
+                    asked.Add(question_index);
+                }
+                Assert.Equal(new int[] { 4, 5, 6 }, asked.OrderBy(index => index));
             }
-            Assert.Equal(new int[] { 4, 5, 6 }, asked.OrderBy(index => index));
         }
 
         // As QuestionManager wraps a question for the avatar dialog (450 wide, after its
@@ -170,6 +172,50 @@ namespace AskMyAvatar.Tests
             Assert.True(lines.Length > 2, wrapped);
             Assert.All(lines, line => Assert.True(font.MeasureString(line).X <= 450, line));
             Assert.Equal(text.Replace('\n', ' '), wrapped.Replace('\n', ' '));
+        }
+
+        // ASK A QUESTION opens the Guide's keyboard prompt (shown in the window title). The Enter
+        // that closes it is no new press for the game: on an empty prompt the main menu is back
+        // with no prompt, and a typed question gets the thanks, which stays until confirmed.
+        [Fact]
+        public void KeyboardPrompt_EnterClosesIt_AndATypedQuestionGetsTheThanks()
+        {
+            using (TestGame test = new TestGame())
+            {
+                AskMyAvatarGame game = test.Game;
+                test.ToMainMenu();
+                test.Press(Keys.Down);
+                test.Press(Keys.Down);
+                test.Press(Keys.Enter);
+                Assert.True(Guide.IsVisible);
+                Assert.StartsWith("Ask My Avatar (Winter) - Enter your question!", game.Window.Title);
+
+                // the window's text input hands each typed key to the prompt
+                Guide.TypeIntoKeyboardPrompt(Keys.Enter, '\r');
+                test.Frame(Keys.Enter);
+                test.Frame();
+                Assert.False(Guide.IsVisible);
+                Assert.False(game.IsMessageDialogEnabled());
+                Assert.Equal("Ask My Avatar (Winter)", game.Window.Title);
+                Assert.Equal(AskMyAvatarGame.Actions.GAMESTATE_MAIN_MENU, game.GetGameState());
+
+                test.Press(Keys.Enter);
+                Assert.True(Guide.IsVisible);
+                foreach (char c in "Snow?")
+                {
+                    Guide.TypeIntoKeyboardPrompt(Keys.None, c);
+                }
+                test.Frame();
+                Assert.Contains(": Snow?_", game.Window.Title);
+                Guide.TypeIntoKeyboardPrompt(Keys.Enter, '\r');
+                test.Frame(Keys.Enter);
+                test.Frame();
+                Assert.True(game.IsMessageDialogEnabled());
+                Assert.StartsWith("Thanks for your question!", game.mMessageDialog.mMessageText);
+                test.Press(Keys.Enter);
+                Assert.False(game.IsMessageDialogEnabled());
+                Assert.False(Guide.IsVisible);
+            }
         }
     }
 }

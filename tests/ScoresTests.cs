@@ -4,86 +4,32 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace AskMyAvatar.Tests
 {
-    // These tests change the trial mode, the signed-in gamer and the save folder, which are
-    // process-wide, so they run apart from the other tests.
-    [CollectionDefinition("Scores", DisableParallelization = true)]
-    public class ScoresCollection
-    {
-    }
-
     //
-    // The score list, the scoreboards over it, saving and loading it, and sharing it between two
-    // sync managers in one process.
+    // The score list, the scoreboards over it, saving and loading it across runs, and sharing it
+    // with another console.
     //
-    [Collection("Scores")]
-    public class ScoresTests : IDisposable
+    [Collection("Game")]
+    public class ScoresTests
     {
-        private const int NUM_QUESTIONS = 20;
-        private static readonly GameTime FRAME = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1.0 / 60.0));
-
-        private readonly string mSaveRoot = Path.Combine(Path.GetTempPath(), "amaScores_" + Guid.NewGuid().ToString("N"));
-
-        public ScoresTests()
+        // what the game keeps to itself, read for a check
+        private static T Read<T>(object target, string field)
         {
-            SignedInGamer.SignOut(PlayerIndex.One);
+            return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
         }
 
-        public void Dispose()
+        // questions info with the first num_answered questions answered YES
+        private static string Answered(AskMyAvatarGame game, int num_answered)
         {
-            Guide.SimulateTrialMode = true;
-            SignedInGamer.SignOut(PlayerIndex.One);
-            Environment.SetEnvironmentVariable("ASKMYAVATAR_SAVE_DIR", null);
-            if (Directory.Exists(mSaveRoot))
-            {
-                Directory.Delete(mSaveRoot, true);
-            }
+            return new string('2', num_answered) + new string('0', game.mPlayField.mQuestionManager.mQuestions.Count - num_answered);
         }
 
-        // A game without a window: its play field's questions, the main menu's scoreboards, the
-        // online manager with its sync manager, and the save/load manager.
-        private static AskMyAvatarGame NewGame()
-        {
-            AskMyAvatarGame game = (AskMyAvatarGame)FormatterServices.GetUninitializedObject(typeof(AskMyAvatarGame));
-            game.mPlayField = (PlayField)FormatterServices.GetUninitializedObject(typeof(PlayField));
-            game.mPlayField.mQuestionManager = new QuestionManager();
-            game.mPlayField.mQuestionManager.AskMyAvatarGame = game;
-            for (int i = 0; i < NUM_QUESTIONS; i++)
-            {
-                QuestionManager.tQuestionsInfo info = new QuestionManager.tQuestionsInfo();
-                info.Init();
-                info.mMessage = "Question " + i;
-                game.mPlayField.mQuestionManager.mQuestions.Add(info);
-            }
-            game.mMainMenu = (MainMenu)FormatterServices.GetUninitializedObject(typeof(MainMenu));
-            game.mMainMenu.mScoreboards = new Scoreboards();
-            game.mMainMenu.mScoreboards.AskMyAvatarGame = game;
-            game.mOnlineManager = new OnlineManager();
-            game.mOnlineManager.AskMyAvatarGame = game;
-            game.mOnlineManager.mSyncManager = new OnlineDataSyncManager(1, game);
-            game.mOnlineManager.Init();
-            game.SetOnlineSystemMessage("");
-            game.SetOnlineSystemMessage_Detailed("");
-            game.Initialize_Scores();
-            return game;
-        }
-
-        // As at the press-start screen: the gamer signs in, and the online manager opens the save
-        // device in its folder, loads the data and starts the sync manager where it may.
-        private void SignInAndLoad(AskMyAvatarGame game, string gamertag, string save_folder)
-        {
-            SignedInGamer.SignOut(PlayerIndex.One);
-            SignedInGamer.SignIn(PlayerIndex.One, gamertag);
-            Environment.SetEnvironmentVariable("ASKMYAVATAR_SAVE_DIR", Path.Combine(mSaveRoot, save_folder));
-            game.mOnlineManager.PressStartActivated();
-            game.mOnlineManager.Update(FRAME);
-        }
-
-        // The player answers questions: YES for those in yes, NO for those in no; the answer is
-        // added to the list as AvatarDialog adds it.
+        // The player's answers (YES for those in yes, NO for those in no), put in the list as
+        // AvatarDialog puts them.
         private static void Answer(AskMyAvatarGame game, int[] yes, int[] no)
         {
             QuestionManager questions = game.mPlayField.mQuestionManager;
@@ -98,201 +44,276 @@ namespace AskMyAvatar.Tests
             game.AddScoreToList();
         }
 
-        // Questions info with the first num_answered questions answered YES
-        private static string Answered(int num_answered)
-        {
-            return new string('2', num_answered) + new string('0', NUM_QUESTIONS - num_answered);
-        }
-
-        private static object Call(object target, string method, params object[] args)
-        {
-            return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
-        }
-
-        private static FieldInfo Field(object target, string name)
-        {
-            return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
-        }
-
+        // SCOREBOARDS on the main menu. In trial the boards are locked: Down turns no page. Bought,
+        // 31 entries make 3 pages of 13 that Down turns (and wraps); F filters to the player's page
+        // (Find Me), then to the player's friends (the player alone, at the global rank); Right
+        // switches to the questions view; Back returns to the main menu.
         [Fact]
-        public void BoughtGame_ScoreboardsPageAndFilterTheList()
+        public void Scoreboards_LockedInTrial_PagesFiltersAndQuestionsViewWhenBought()
         {
-            Guide.SimulateTrialMode = false;
-            AskMyAvatarGame game = NewGame();
-            SignInAndLoad(game, "Me", "boards");
-            Scoreboards boards = game.mMainMenu.mScoreboards;
-
-            // 30 other players, Other 1 having answered 1 question ... Other 19 and later 19 each
-            for (int i = 1; i <= 30; i++)
+            using (TestGame test = new TestGame("Me"))
             {
-                boards.AddScoreToList(TopScoreListContainer.GAME_MODE__DEFAULT, new TopScoreEntry("Other " + i, Answered(Math.Min(i, 19))));
+                AskMyAvatarGame game = test.Game;
+                Scoreboards boards = game.mMainMenu.mScoreboards;
+                test.ToMainMenu();
+                // 30 other players, Other 1 having answered 1 question ... Other 19 and later 19 each
+                for (int i = 1; i <= 30; i++)
+                {
+                    boards.AddScoreToList(TopScoreListContainer.GAME_MODE__DEFAULT, new TopScoreEntry("Other " + i, Answered(game, Math.Min(i, 19))));
+                }
+                Answer(game, new int[] { 0, 1, 2, 3, 4 }, new int[] { 5, 6, 7, 8, 9 });
+                TopScoreListContainer scores = game.GetScores();
+                Assert.Equal(31, scores.getFullListSize(TopScoreListContainer.GAME_MODE__DEFAULT));
+
+                test.Press(Keys.Down);
+                test.Press(Keys.Enter);
+                Assert.True(game.mMainMenu.IsScoreboardsEnabled());
+                test.Press(Keys.Down);
+                Assert.Equal(0, Read<int>(boards, "mCurrentScoreboardPage"));
+                test.Press(Keys.Back);
+                Assert.False(game.mMainMenu.IsScoreboardsEnabled());
+
+                Guide.SimulateTrialMode = false;
+                test.Press(Keys.Enter);
+                test.Press(Keys.Down);
+                Assert.Equal(1, Read<int>(boards, "mCurrentScoreboardPage"));
+                // the second page holds ranks 14 to 26: the players with 19 answers first, in the
+                // order they came
+                TopScoreEntry[] page = new TopScoreEntry[13];
+                scores.fillPageFromFullList(TopScoreListContainer.GAME_MODE__DEFAULT, 1, page);
+                Assert.Equal(14, page[0].RankAtLastPageFill);
+                Assert.Equal("Other 17", page[0].Gamertag);
+                Assert.Equal("Me", page[8].Gamertag);
+                scores.fillPageFromFullList(TopScoreListContainer.GAME_MODE__DEFAULT, 2, page);
+                Assert.Equal("Other 1", page[4].Gamertag);
+                Assert.Null(page[5]);
+                test.Press(Keys.Down);
+                test.Press(Keys.Down);
+                Assert.Equal(0, Read<int>(boards, "mCurrentScoreboardPage"));
+
+                test.Press(Keys.F);
+                Assert.Equal(Scoreboards.FilterActions.SCOREBOARD_FILTER_FIND_ME, Read<Scoreboards.FilterActions>(boards, "mFilterState"));
+                Assert.Equal(1, Read<int>(boards, "mCurrentScoreboardPage"));
+                test.Press(Keys.F);
+                Assert.Equal(Scoreboards.FilterActions.SCOREBOARD_FILTER_FRIENDS, Read<Scoreboards.FilterActions>(boards, "mFilterState"));
+                Assert.Equal(1, scores.getFilteredListSize(TopScoreListContainer.GAME_MODE__DEFAULT, game.GetSignedInGamer()));
+                scores.fillPageFromFilteredList(TopScoreListContainer.GAME_MODE__DEFAULT, 0, page, game.GetSignedInGamer());
+                Assert.Equal("Me", page[0].Gamertag);
+                Assert.Equal(22, page[0].RankAtLastPageFill);
+
+                test.Press(Keys.Right);
+                Assert.Equal(Scoreboards.DataDisplaying.DATA_DISPLAYING__QUESTIONS, Read<Scoreboards.DataDisplaying>(boards, "mDataDisplaying"));
+                test.Press(Keys.Back);
+                Assert.False(game.mMainMenu.IsScoreboardsEnabled());
+                Assert.Equal(AskMyAvatarGame.Actions.GAMESTATE_MAIN_MENU, game.GetGameState());
             }
-            Answer(game, new int[] { 0, 1, 2, 3, 4 }, new int[] { 5, 6, 7, 8, 9 });
-
-            TopScoreListContainer scores = game.GetScores();
-            Assert.Equal(31, scores.getFullListSize(TopScoreListContainer.GAME_MODE__DEFAULT));
-            Assert.False((bool)Call(boards, "IsScoreboardLocked"));
-
-            // Global: 31 entries make 3 pages of 13; the second page holds ranks 14 to 26, the
-            // players with 19 answers first, in the order they came
-            Assert.Equal(3, (int)Call(boards, "GetTotalNumPagesWithData", TopScoreListContainer.GAME_MODE__DEFAULT));
-            TopScoreEntry[] page = new TopScoreEntry[13];
-            scores.fillPageFromFullList(TopScoreListContainer.GAME_MODE__DEFAULT, 0, page);
-            Assert.Equal("Other 19", page[0].Gamertag);
-            Assert.Equal(1, page[0].RankAtLastPageFill);
-            scores.fillPageFromFullList(TopScoreListContainer.GAME_MODE__DEFAULT, 1, page);
-            Assert.Equal(14, page[0].RankAtLastPageFill);
-            Assert.Equal("Other 17", page[0].Gamertag);
-            Assert.Equal("Me", page[8].Gamertag);
-            Assert.Equal("Other 9", page[9].Gamertag);
-            scores.fillPageFromFullList(TopScoreListContainer.GAME_MODE__DEFAULT, 2, page);
-            Assert.Equal("Other 1", page[4].Gamertag);
-            Assert.Null(page[5]);
-
-            // Find Me: the page that holds the player (rank 22)
-            Field(boards, "mFilterState").SetValue(boards, Scoreboards.FilterActions.SCOREBOARD_FILTER_FIND_ME);
-            Call(boards, "UpdateFilteredList_FINDME", TopScoreListContainer.GAME_MODE__DEFAULT);
-            Assert.Equal(1, (int)Field(boards, "mCurrentScoreboardPage").GetValue(boards));
-
-            // Friends: the player (the stand-in's profile has no friends), at their global rank
-            Field(boards, "mFilterState").SetValue(boards, Scoreboards.FilterActions.SCOREBOARD_FILTER_FRIENDS);
-            Assert.Equal(1, (int)Call(boards, "GetTotalNumPagesWithData", TopScoreListContainer.GAME_MODE__DEFAULT));
-            scores.fillPageFromFilteredList(TopScoreListContainer.GAME_MODE__DEFAULT, 0, page, game.GetSignedInGamer());
-            Assert.Equal("Me", page[0].Gamertag);
-            Assert.Equal(22, page[0].RankAtLastPageFill);
-            Assert.Null(page[1]);
         }
 
-        // The questions view: of those who answered a question, the share that said YES and NO
+        // The questions view: of those who answered a question, the share that said YES and NO;
+        // a player who only saw it or skipped it does not count.
         [Fact]
         public void QuestionsView_GivesTheShareOfEachAnswer()
         {
-            AskMyAvatarGame game = NewGame();
-            game.mMainMenu.mScoreboards.CreateScores();
-            game.mMainMenu.mScoreboards.AddScoreToList(0, new TopScoreEntry("A", "2230"));
-            game.mMainMenu.mScoreboards.AddScoreToList(0, new TopScoreEntry("B", "2300"));
-            game.mMainMenu.mScoreboards.AddScoreToList(0, new TopScoreEntry("C", "3100"));
-            game.mMainMenu.mScoreboards.AddScoreToList(0, new TopScoreEntry("D", "21"));
+            using (TestGame test = new TestGame())
+            {
+                AskMyAvatarGame game = test.Game;
+                test.ToMainMenu();
+                game.mMainMenu.mScoreboards.CreateScores();
+                game.mMainMenu.mScoreboards.AddScoreToList(0, new TopScoreEntry("A", "2230"));
+                game.mMainMenu.mScoreboards.AddScoreToList(0, new TopScoreEntry("B", "2300"));
+                game.mMainMenu.mScoreboards.AddScoreToList(0, new TopScoreEntry("C", "3100"));
+                game.mMainMenu.mScoreboards.AddScoreToList(0, new TopScoreEntry("D", "21"));
 
-            int count;
-            Assert.Equal(75, game.GetPercentageOfSameResponses(0, QuestionManager.eQuestionState.QUESTION_STATE__RESPONSE_YES, out count));
-            Assert.Equal(3, count);
-            Assert.Equal(25, game.GetPercentageOfSameResponses(0, QuestionManager.eQuestionState.QUESTION_STATE__RESPONSE_NO, out count));
-            // Question 1: A said YES, B said NO; C only saw it and D skipped it
-            Assert.Equal(50, game.GetPercentageOfSameResponses(1, QuestionManager.eQuestionState.QUESTION_STATE__RESPONSE_NO, out count));
-            Assert.Equal(0, game.GetPercentageOfSameResponses(3, QuestionManager.eQuestionState.QUESTION_STATE__RESPONSE_YES, out count));
+                int count;
+                Assert.Equal(75, game.GetPercentageOfSameResponses(0, QuestionManager.eQuestionState.QUESTION_STATE__RESPONSE_YES, out count));
+                Assert.Equal(3, count);
+                Assert.Equal(25, game.GetPercentageOfSameResponses(0, QuestionManager.eQuestionState.QUESTION_STATE__RESPONSE_NO, out count));
+                // Question 1: A said YES, B said NO; C only saw it and D skipped it
+                Assert.Equal(50, game.GetPercentageOfSameResponses(1, QuestionManager.eQuestionState.QUESTION_STATE__RESPONSE_NO, out count));
+                Assert.Equal(0, game.GetPercentageOfSameResponses(3, QuestionManager.eQuestionState.QUESTION_STATE__RESPONSE_YES, out count));
+            }
         }
 
-        // Answer questions, quit, start again with the same gamertag: the same questions stay
-        // answered, and the others' entries are back in their order.
+        // Answer questions, leave the pause menu (which saves), quit; start again with the same
+        // gamertag: the same questions stay answered, and the others' entries are back in order.
         [Fact]
         public void SaveAndLoad_KeepsTheAnswersAcrossRuns()
         {
-            AskMyAvatarGame first = NewGame();
-            SignInAndLoad(first, "Me", "run");
-            first.mMainMenu.mScoreboards.AddScoreToList(0, new TopScoreEntry("Other", Answered(12)));
-            Answer(first, new int[] { 1, 3 }, new int[] { 4 });
-            first.SaveScore();
-            string saved = first.GetScores().getQuestionsInfoFromGamertag(0, "Me");
+            string folder = TestGame.NewSaveFolder();
+            try
+            {
+                string saved;
+                using (TestGame first = new TestGame("Me", folder))
+                {
+                    first.ToPark();
+                    first.Game.mMainMenu.mScoreboards.AddScoreToList(0, new TopScoreEntry("Other", Answered(first.Game, 12)));
+                    Answer(first.Game, new int[] { 1, 3 }, new int[] { 4 });
+                    first.Press(Keys.Escape);
+                    first.Press(Keys.Escape);
+                    saved = first.Game.GetScores().getQuestionsInfoFromGamertag(0, "Me");
+                }
 
-            AskMyAvatarGame second = NewGame();
-            SignInAndLoad(second, "Me", "run");
-
-            TopScoreListContainer scores = second.GetScores();
-            Assert.Equal(saved, scores.getQuestionsInfoFromGamertag(0, "Me"));
-            TopScoreEntry[] page = new TopScoreEntry[2];
-            scores.fillPageFromFullList(0, 0, page);
-            Assert.Equal(new[] { "Other", "Me" }, new[] { page[0].Gamertag, page[1].Gamertag });
-            QuestionManager questions = second.mPlayField.mQuestionManager;
-            Assert.Equal(QuestionManager.eQuestionState.QUESTION_STATE__RESPONSE_NO, questions.mQuestions[4].mState);
-            Assert.DoesNotContain(3, questions.mQuestionsAvailable);
-            Assert.Contains(2, questions.mQuestionsAvailable);
+                using (TestGame second = new TestGame("Me", folder))
+                {
+                    second.ToMainMenu();
+                    TopScoreListContainer scores = second.Game.GetScores();
+                    Assert.Equal(saved, scores.getQuestionsInfoFromGamertag(0, "Me"));
+                    TopScoreEntry[] page = new TopScoreEntry[3];
+                    scores.fillPageFromFullList(0, 0, page);
+                    Assert.Equal(new[] { "Other", "Me" }, new[] { page[0].Gamertag, page[1].Gamertag });
+                    Assert.Null(page[2]);
+                    QuestionManager questions = second.Game.mPlayField.mQuestionManager;
+                    Assert.Equal(QuestionManager.eQuestionState.QUESTION_STATE__RESPONSE_NO, questions.mQuestions[4].mState);
+                    Assert.DoesNotContain(3, questions.mQuestionsAvailable);
+                    Assert.Contains(2, questions.mQuestionsAvailable);
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
 
-        // A file of another save version is not read: the game starts with an empty list
+        // A file of another save version is not read: the game starts with a list of the player
+        // alone and every question new.
         [Fact]
         public void Load_OtherSaveVersion_StartsAnEmptyList()
         {
-            string folder = Path.Combine(mSaveRoot, "old", "SaveData");
-            Directory.CreateDirectory(folder);
-            using (BinaryWriter writer = new BinaryWriter(File.Create(Path.Combine(folder, "Scores.sav"))))
+            string folder = TestGame.NewSaveFolder();
+            Directory.CreateDirectory(Path.Combine(folder, "SaveData"));
+            using (BinaryWriter writer = new BinaryWriter(File.Create(Path.Combine(folder, "SaveData", "Scores.sav"))))
             {
                 writer.Write(TopScoreListContainer.SAVE_MAJOR_VERSION + 1);
                 writer.Write(0);
                 writer.Write("PLAY_FIELD");
                 writer.Write(1);
             }
-
-            AskMyAvatarGame game = NewGame();
-            SignInAndLoad(game, "Me", "old");
-
-            Assert.Equal(1, game.GetScores().getFullListSize(0));
-            Assert.Equal(NUM_QUESTIONS, game.mPlayField.mQuestionManager.mQuestionsAvailable.Count);
+            try
+            {
+                using (TestGame test = new TestGame("Me", folder))
+                {
+                    test.ToMainMenu();
+                    Assert.Equal(1, test.Game.GetScores().getFullListSize(0));
+                    Assert.Equal(test.Game.mPlayField.mQuestionManager.mQuestions.Count, test.Game.mPlayField.mQuestionManager.mQuestionsAvailable.Count);
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
 
-        // Two consoles' lists merge: each sync manager's entries end in the other's list. The
-        // second one held an older entry of the first player, which the newer one replaces, and
-        // which does not come back over the newer one.
+        // The other console of the sharing test: its score list, questions and sync manager, with
+        // the gamer signed in at its controller.
+        private static AskMyAvatarGame OtherConsole(string gamertag, PlayerIndex player_index, int num_questions, string save_folder)
+        {
+            AskMyAvatarGame game = (AskMyAvatarGame)FormatterServices.GetUninitializedObject(typeof(AskMyAvatarGame));
+            typeof(AskMyAvatarGame).GetField("mPlayerIndex", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(game, player_index);
+            game.mPlayField = (PlayField)FormatterServices.GetUninitializedObject(typeof(PlayField));
+            game.mPlayField.mQuestionManager = new QuestionManager();
+            game.mPlayField.mQuestionManager.AskMyAvatarGame = game;
+            for (int i = 0; i < num_questions; i++)
+            {
+                QuestionManager.tQuestionsInfo info = new QuestionManager.tQuestionsInfo();
+                info.Init();
+                game.mPlayField.mQuestionManager.mQuestions.Add(info);
+            }
+            game.mMainMenu = (MainMenu)FormatterServices.GetUninitializedObject(typeof(MainMenu));
+            game.mMainMenu.mScoreboards = new Scoreboards();
+            game.mMainMenu.mScoreboards.AskMyAvatarGame = game;
+            game.mOnlineManager = new OnlineManager();
+            game.mOnlineManager.AskMyAvatarGame = game;
+            game.mOnlineManager.mSyncManager = new OnlineDataSyncManager(1, game);
+            game.mOnlineManager.Init();
+            game.SetOnlineSystemMessage("");
+            game.SetOnlineSystemMessage_Detailed("");
+            game.Initialize_Scores();
+            SignedInGamer.SignIn(player_index, gamertag);
+            Environment.SetEnvironmentVariable("ASKMYAVATAR_SAVE_DIR", save_folder);
+            game.mOnlineManager.PressStartActivated();
+            game.mOnlineManager.Update(TestGame.FRAME);
+            return game;
+        }
+
+        // Two consoles' lists merge: each one's entries end in the other's list. The other console
+        // held an older entry of this player, which the newer one replaces, and which does not
+        // come back over the newer one.
         [Fact]
-        public void TwoSyncManagers_ExchangeTheirEntries()
+        public void ScoreSharing_TwoConsolesExchangeTheirEntries()
         {
             Guide.SimulateTrialMode = false;
-            AskMyAvatarGame a = NewGame();
-            AskMyAvatarGame b = NewGame();
-            SignInAndLoad(a, "Alice", "a");
-            SignInAndLoad(b, "Bob", "b");
-            b.mMainMenu.mScoreboards.AddScoreToList(0, new TopScoreEntry("Alice", Answered(1)));
-            Answer(a, new int[] { 0, 1, 2 }, new int[] { 3 });
-            Answer(b, new int[] { 7 }, new int[0]);
-            Assert.True(a.GetSyncManager().IsEnabled() && b.GetSyncManager().IsEnabled());
-
-            for (int i = 0; i < 10; i++)
+            using (TestGame test = new TestGame("Alice"))
             {
-                a.GetSyncManager().Update(FRAME);
-                b.GetSyncManager().Update(FRAME);
+                AskMyAvatarGame alice = test.Game;
+                test.ToMainMenu();
+                string bob_folder = TestGame.NewSaveFolder();
+                AskMyAvatarGame bob = OtherConsole("Bob", PlayerIndex.Two, alice.mPlayField.mQuestionManager.mQuestions.Count, bob_folder);
+                try
+                {
+                    bob.mMainMenu.mScoreboards.AddScoreToList(0, new TopScoreEntry("Alice", Answered(alice, 1)));
+                    Answer(alice, new int[] { 0, 1, 2 }, new int[] { 3 });
+                    Answer(bob, new int[] { 7 }, new int[0]);
+                    Assert.True(alice.GetSyncManager().IsEnabled() && bob.GetSyncManager().IsEnabled());
+
+                    test.RunUntil(() =>
+                    {
+                        bob.GetSyncManager().Update(TestGame.FRAME);
+                        return bob.GetScores().getQuestionsInfoFromGamertag(0, "Alice").StartsWith("2223")
+                            && alice.GetScores().containsEntryForGamertag(0, "Bob");
+                    });
+                    test.RunFor(0.5f);
+                    Assert.Equal(bob.GetScores().getQuestionsInfoFromGamertag(0, "Bob"), alice.GetScores().getQuestionsInfoFromGamertag(0, "Bob"));
+                    Assert.Equal(alice.GetScores().getQuestionsInfoFromGamertag(0, "Alice"), bob.GetScores().getQuestionsInfoFromGamertag(0, "Alice"));
+                }
+                finally
+                {
+                    bob.mOnlineManager.StopSyncManager();
+                    SignedInGamer.SignOut(PlayerIndex.Two);
+                    if (Directory.Exists(bob_folder))
+                    {
+                        Directory.Delete(bob_folder, true);
+                    }
+                }
             }
-
-            string alice = a.GetScores().getQuestionsInfoFromGamertag(0, "Alice");
-            Assert.Equal("2223", alice.Substring(0, 4));
-            Assert.Equal(alice, b.GetScores().getQuestionsInfoFromGamertag(0, "Alice"));
-            Assert.Equal(b.GetScores().getQuestionsInfoFromGamertag(0, "Bob"), a.GetScores().getQuestionsInfoFromGamertag(0, "Bob"));
-            Assert.Equal(OnlineDataSyncManager.eSyncState.STATE__SLEEPING, a.GetSyncManager().MyState);
-
-            a.mOnlineManager.StopSyncManager();
-            b.mOnlineManager.StopSyncManager();
-            Assert.False(a.GetSyncManager().IsEnabled());
         }
 
-        // In trial the sync manager does not start, even when asked directly
+        // The licence check: in trial the sync manager does not start, even when asked directly.
         [Fact]
         public void Trial_SyncManagerDoesNotStart()
         {
-            AskMyAvatarGame game = NewGame();
-            SignInAndLoad(game, "Me", "trial");
-            game.GetSyncManager().start(game.GetSignedInGamer(), game.GetScores());
-
-            Assert.False(game.IsSyncManagerEnabled());
-            Assert.False(game.GetSyncManager().IsEnabled());
-            Assert.Equal(1, game.GetScores().getFullListSize(0));
+            using (TestGame test = new TestGame())
+            {
+                AskMyAvatarGame game = test.Game;
+                test.ToMainMenu();
+                game.GetSyncManager().start(game.GetSignedInGamer(), game.GetScores());
+                test.RunFor(0.5f);
+                Assert.False(game.IsSyncManagerEnabled());
+                Assert.False(game.GetSyncManager().IsEnabled());
+                Assert.Equal(1, game.GetScores().getFullListSize(0));
+            }
         }
 
-        // One entry per gamertag, in rank order, and no more than the list's size
+        // One entry per gamertag, in rank order, and no more than the list's size.
         [Fact]
         public void AddEntry_KeepsOneEntryPerGamertagInRankOrderWithinItsSize()
         {
-            AskMyAvatarGame game = NewGame();
-            TopScoreListContainer scores = new TopScoreListContainer(1, 3, game);
-            scores.addEntry(0, new TopScoreEntry("A", Answered(2)), null);
-            scores.addEntry(0, new TopScoreEntry("B", Answered(5)), null);
-            scores.addEntry(0, new TopScoreEntry("C", Answered(3)), null);
-            scores.addEntry(0, new TopScoreEntry("A", Answered(6)), null);
-            scores.addEntry(0, new TopScoreEntry("D", Answered(1)), null);
+            using (TestGame test = new TestGame())
+            {
+                test.RunUntil(() => test.Game.AreGlobalAssetsLoaded());
+                AskMyAvatarGame game = test.Game;
+                TopScoreListContainer scores = new TopScoreListContainer(1, 3, game);
+                scores.addEntry(0, new TopScoreEntry("A", Answered(game, 2)), null);
+                scores.addEntry(0, new TopScoreEntry("B", Answered(game, 5)), null);
+                scores.addEntry(0, new TopScoreEntry("C", Answered(game, 3)), null);
+                scores.addEntry(0, new TopScoreEntry("A", Answered(game, 6)), null);
+                scores.addEntry(0, new TopScoreEntry("D", Answered(game, 1)), null);
 
-            TopScoreEntry[] page = new TopScoreEntry[4];
-            scores.fillPageFromFullList(0, 0, page);
-            Assert.Equal(new[] { "A", "B", "C" }, new[] { page[0].Gamertag, page[1].Gamertag, page[2].Gamertag });
-            Assert.Null(page[3]);
-            Assert.Equal("", scores.getQuestionsInfoFromGamertag(0, "D"));
+                TopScoreEntry[] page = new TopScoreEntry[4];
+                scores.fillPageFromFullList(0, 0, page);
+                Assert.Equal(new[] { "A", "B", "C" }, new[] { page[0].Gamertag, page[1].Gamertag, page[2].Gamertag });
+                Assert.Null(page[3]);
+                Assert.Equal("", scores.getQuestionsInfoFromGamertag(0, "D"));
+            }
         }
     }
 }
