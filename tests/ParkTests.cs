@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -25,12 +24,6 @@ namespace AskMyAvatar.Tests
         private const int DEBUG_MENU_AVATARS = 6;
         private const int DEBUG_MENU_CAMERA = 7;
         private const int DEBUG_MENU_QUESTIONS = 10;
-
-        // what the game keeps to itself, read for a check
-        private static T Read<T>(object target, string field)
-        {
-            return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-        }
 
         // An avatar of the park with a question for the player ("?" over it): active, not the
         // player's, ready to ask, and with no other avatar about it, so that it is the one that
@@ -199,10 +192,10 @@ namespace AskMyAvatar.Tests
                 AvatarManagerBase.tAvatarInfo hit = game.mAvatarManager.mAvatars.Single(a => a.mWasHitBySnowball);
                 Assert.True(hit.mWasHitBySnowball);
                 Assert.True(hit.mHitBySnowballTimer > TimeSpan.FromSeconds(3));
-                Snowball.tSnowballHitsInfo hits = Read<Snowball.tSnowballHitsInfo>(game.mPlayField.mSnowball, "mSnowballHitsInfo");
+                Snowball.tSnowballHitsInfo hits = TestGame.Read<Snowball.tSnowballHitsInfo>(game.mPlayField.mSnowball, "mSnowballHitsInfo");
                 Assert.Equal("1/30", hits.mMessage);
 
-                ExplosionDebrisParticleSystem burst = Read<ExplosionDebrisParticleSystem>(game.mPlayField.mSnowball, "mcExplosionDebrisParticleSystem");
+                ExplosionDebrisParticleSystem burst = TestGame.Read<ExplosionDebrisParticleSystem>(game.mPlayField.mSnowball, "mcExplosionDebrisParticleSystem");
                 ExplosionDebrisParticleSystem.Shockwave ring = burst.Particles.OfType<ExplosionDebrisParticleSystem.Shockwave>().Single();
                 Assert.Equal(Vector3.UnitX, ring.Normal);
                 Assert.Contains(burst.Particles, particle => particle != ring);
@@ -355,7 +348,7 @@ namespace AskMyAvatar.Tests
             {
                 AskMyAvatarGame game = test.Game;
                 test.ToPark();
-                SnowParticleSystem snow = Read<SnowParticleSystem>(Read<Snow>(game.mWeatherManager, "mSnow"), "mcSnowParticleSystem");
+                SnowParticleSystem snow = TestGame.Read<SnowParticleSystem>(TestGame.Read<Snow>(game.mWeatherManager, "mSnow"), "mcSnowParticleSystem");
                 test.RunFor(2.0f);
                 Vector3 player = game.mPlayerCollider.World.Translation;
                 Assert.NotEmpty(snow.Particles);

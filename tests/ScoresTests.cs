@@ -16,12 +16,6 @@ namespace AskMyAvatar.Tests
     [Collection("Game")]
     public class ScoresTests
     {
-        // what the game keeps to itself, read for a check
-        private static T Read<T>(object target, string field)
-        {
-            return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-        }
-
         // questions info with the first num_answered questions answered YES
         private static string Answered(AskMyAvatarGame game, int num_answered)
         {
@@ -69,14 +63,14 @@ namespace AskMyAvatar.Tests
                 test.Press(Keys.Enter);
                 Assert.True(game.mMainMenu.IsScoreboardsEnabled());
                 test.Press(Keys.Down);
-                Assert.Equal(0, Read<int>(boards, "mCurrentScoreboardPage"));
+                Assert.Equal(0, TestGame.Read<int>(boards, "mCurrentScoreboardPage"));
                 test.Press(Keys.Back);
                 Assert.False(game.mMainMenu.IsScoreboardsEnabled());
 
                 Guide.SimulateTrialMode = false;
                 test.Press(Keys.Enter);
                 test.Press(Keys.Down);
-                Assert.Equal(1, Read<int>(boards, "mCurrentScoreboardPage"));
+                Assert.Equal(1, TestGame.Read<int>(boards, "mCurrentScoreboardPage"));
                 // the second page holds ranks 14 to 26: the players with 19 answers first, in the
                 // order they came
                 TopScoreEntry[] page = new TopScoreEntry[13];
@@ -89,20 +83,20 @@ namespace AskMyAvatar.Tests
                 Assert.Null(page[5]);
                 test.Press(Keys.Down);
                 test.Press(Keys.Down);
-                Assert.Equal(0, Read<int>(boards, "mCurrentScoreboardPage"));
+                Assert.Equal(0, TestGame.Read<int>(boards, "mCurrentScoreboardPage"));
 
                 test.Press(Keys.F);
-                Assert.Equal(Scoreboards.FilterActions.SCOREBOARD_FILTER_FIND_ME, Read<Scoreboards.FilterActions>(boards, "mFilterState"));
-                Assert.Equal(1, Read<int>(boards, "mCurrentScoreboardPage"));
+                Assert.Equal(Scoreboards.FilterActions.SCOREBOARD_FILTER_FIND_ME, TestGame.Read<Scoreboards.FilterActions>(boards, "mFilterState"));
+                Assert.Equal(1, TestGame.Read<int>(boards, "mCurrentScoreboardPage"));
                 test.Press(Keys.F);
-                Assert.Equal(Scoreboards.FilterActions.SCOREBOARD_FILTER_FRIENDS, Read<Scoreboards.FilterActions>(boards, "mFilterState"));
+                Assert.Equal(Scoreboards.FilterActions.SCOREBOARD_FILTER_FRIENDS, TestGame.Read<Scoreboards.FilterActions>(boards, "mFilterState"));
                 Assert.Equal(1, scores.getFilteredListSize(TopScoreListContainer.GAME_MODE__DEFAULT, game.GetSignedInGamer()));
                 scores.fillPageFromFilteredList(TopScoreListContainer.GAME_MODE__DEFAULT, 0, page, game.GetSignedInGamer());
                 Assert.Equal("Me", page[0].Gamertag);
                 Assert.Equal(22, page[0].RankAtLastPageFill);
 
                 test.Press(Keys.Right);
-                Assert.Equal(Scoreboards.DataDisplaying.DATA_DISPLAYING__QUESTIONS, Read<Scoreboards.DataDisplaying>(boards, "mDataDisplaying"));
+                Assert.Equal(Scoreboards.DataDisplaying.DATA_DISPLAYING__QUESTIONS, TestGame.Read<Scoreboards.DataDisplaying>(boards, "mDataDisplaying"));
                 test.Press(Keys.Back);
                 Assert.False(game.mMainMenu.IsScoreboardsEnabled());
                 Assert.Equal(AskMyAvatarGame.Actions.GAMESTATE_MAIN_MENU, game.GetGameState());

@@ -70,6 +70,12 @@ namespace AskMyAvatar.Tests
             return Path.Combine(Path.GetTempPath(), "amaTest_" + Guid.NewGuid().ToString("N"));
         }
 
+        // what the game keeps to itself, read for a check
+        public static T Read<T>(object target, string field)
+        {
+            return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+        }
+
         // the keys held down, as MonoGame's keyboard keeps them for Keyboard.GetState
         private static List<Keys> Keyboard()
         {
