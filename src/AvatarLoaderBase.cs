@@ -65,6 +65,7 @@ namespace AskMyAvatar
         public bool LoadAvatar(int avatar_index, AvatarDescription avatar_description, Vector3 avatar_position, float avatar_rotation, string avatar_name)
         {
             bool avatar_loaded = false;
+            int num_avatars_before = mAvatarManagerBase.mAvatars.Count;
 
             try
             {
@@ -123,9 +124,9 @@ namespace AskMyAvatar
             }
             catch (Exception e)
             {
-                // This removes the last entry on failure. Only the Add is the final step, so this
-                // can drop an earlier avatar if the failure came before it.
-                if(mAvatarManagerBase.mAvatars.Count>0)
+                // This removes the last entry on failure only when this avatar was already added,
+                // so an earlier avatar is kept.
+                if(mAvatarManagerBase.mAvatars.Count>num_avatars_before)
                 {
                     mAvatarManagerBase.mAvatars.RemoveAt(mAvatarManagerBase.mAvatars.Count - 1);
                 }

@@ -307,17 +307,18 @@ namespace AskMyAvatar
                     avatar_description_request_successfully_sent = true;
                     try
                     {
-                        AvatarDescription.BeginGetFromGamer(friend, new System.AsyncCallback(this.Async_LoadFriendsAvatarDescription), null);
                         // The next calls are held off until the callback sets the state back to
-                        // STARTED.
+                        // STARTED. Both are set before the request, which may complete at once.
                         mAvatarLoadingState = eAvatarLoadingState.AVATAR_LOADING_STATE__WAITING_FOR_LOAD;
 
                         // The callback reads this name later, which relies on only one request
                         // being in flight at a time.
                         mCurrentFriendsName = friend.Gamertag;
+                        AvatarDescription.BeginGetFromGamer(friend, new System.AsyncCallback(this.Async_LoadFriendsAvatarDescription), null);
                     }
                     catch
                     {
+                        mAvatarLoadingState = eAvatarLoadingState.AVATAR_LOADING_STATE__STARTED;
                     }
                 }
 

@@ -267,11 +267,13 @@ namespace AskMyAvatar
       for (int i = 0; i < this.mAvatars.Count; i++)
       {
         DisableAvatar(i);
+        this.AskMyAvatarGame.mSceneInterface.AvatarManager.Remove(this.mAvatars[i].mSunburnsAvatarObject);
       }
 
-      // Besides disabling, this empties the list, so every avatar index held elsewhere is no
-      // longer valid.
+      // Besides disabling, this empties the list and takes the avatars out of the scene, so
+      // every avatar index held elsewhere, the player's too, is no longer valid.
       this.mAvatars.Clear();
+      mSignedInPlayerIndex = INVALID_AVATAR_INDEX;
     }
 
     public void DisableAllAvatars_ExceptPlayer()
@@ -560,6 +562,8 @@ namespace AskMyAvatar
         if (this.AskMyAvatarGame.mPlayField.DoesCollide(avatar_index, avatar_info.mPosition, new_pos, avatar_info.mSunburnsAvatarObject.World.Forward, ref hit_object))
         {
           StopWalking(ref avatar_info, avatar_index);
+          // The step is not taken, so the avatar stays where it stood.
+          new_pos = avatar_info.mPosition;
 
           if (hit_object != null)
           {

@@ -558,8 +558,7 @@ namespace AskMyAvatar
 
         private void StoreCurrentLine()
         {
-            // Writes mCurrentDebugPage's cursor back into the matching stored page. Stored pages
-            // without a branch here keep the cursor they had when they were entered.
+            // Writes mCurrentDebugPage's cursor back into the matching stored page.
             if (this.mCurrentDebugPage.mPageType == eDebugPageTypes.DEBUG_PAGE_TYPE__MAIN)
             {
                 this.mDebugPage_MAIN.mCurrentLine = this.mCurrentDebugPage.mCurrentLine;
@@ -581,6 +580,14 @@ namespace AskMyAvatar
             else if (this.mCurrentDebugPage.mPageType == eDebugPageTypes.DEBUG_PAGE_TYPE__ONLINE)
             {
                 this.mDebugPage_ONLINE.mCurrentLine = this.mCurrentDebugPage.mCurrentLine;
+            }
+            else if (this.mCurrentDebugPage.mPageType == eDebugPageTypes.DEBUG_PAGE_TYPE__PERFORMANCE)
+            {
+                this.mDebugPage_PERFORMANCE.mCurrentLine = this.mCurrentDebugPage.mCurrentLine;
+            }
+            else if (this.mCurrentDebugPage.mPageType == eDebugPageTypes.DEBUG_PAGE_TYPE__QUESTIONS)
+            {
+                this.mDebugPage_QUESTIONS.mCurrentLine = this.mCurrentDebugPage.mCurrentLine;
             }
         }
 
@@ -720,11 +727,10 @@ namespace AskMyAvatar
                 }
                 else if (this.mCurrentDebugPage.mCurrentLine == OPTION__PERFORMANCE_DISABLE_AVATARS)
                 {
-                    // Unlike the AVATARS page, this always disables the other avatars, while the
-                    // flag is flipped either way. The flag can therefore read false while avatars
-                    // are off.
+                    // Unlike the AVATARS page, this always disables the other avatars, and the
+                    // flag says so.
                     this.AskMyAvatarGame.DisableAllAvatars_ExceptPlayer();
-                    this.mDebugOption_DisableAvatars = !this.mDebugOption_DisableAvatars;
+                    this.mDebugOption_DisableAvatars = true;
                     this.Toggle();
                 }
                 else if (this.mCurrentDebugPage.mCurrentLine == OPTION__TOGGLE_WIRE_FRAME)

@@ -218,11 +218,12 @@ namespace AskMyAvatar
             //
             if (AskMyAvatarGame.mOnlineManager != null)
             {
-                // Busy-wait with no sleep or yield. It ends when the manager disables itself or
-                // after MAX_FAIL_SAFE_COUNTER spins.
+                // Waits a millisecond a turn. It ends when the manager disables itself or after
+                // MAX_FAIL_SAFE_COUNTER turns.
                 while (AskMyAvatarGame.mOnlineManager.IsEnabled() == true)
                 {
-                    // The counter is a field, so spins used here count toward the save/load wait
+                    System.Threading.Thread.Sleep(1);
+                    // The counter is a field, so turns used here count toward the save/load wait
                     // below unless the cap was hit and reset it to 0.
                     fail_safe_counter += 1;
                     if (fail_safe_counter > MAX_FAIL_SAFE_COUNTER) { fail_safe_counter = 0; break; }
@@ -231,6 +232,7 @@ namespace AskMyAvatar
             //
             while (AskMyAvatarGame.IsSaveLoadManagerBusy() == true)
             {
+                System.Threading.Thread.Sleep(1);
                 fail_safe_counter += 1;
                 if (fail_safe_counter > MAX_FAIL_SAFE_COUNTER) break;
             }

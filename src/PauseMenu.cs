@@ -384,9 +384,8 @@ namespace AskMyAvatar
 			int y = (int) ( tex_y + (tex_height * HEADER_POSITION_Y) );
 			string backgroundString = "MENU";
 			Vector2 pos = new Vector2(x, y);
-			// Width is measured with the 12pt font even though the header is drawn with the 18pt
-			// font, so centering uses the smaller width.
-			Vector2 dims = AskMyAvatarGame.mcFont_12.MeasureString( backgroundString );
+			// Width is measured with the font the header is drawn with, so it centres on x.
+			Vector2 dims = the_font.MeasureString( backgroundString );
 			pos.X -= dims.X / 2.0f;
 			AskMyAvatarGame.DrawStringWithShadow( sprite_batch, 
 												 the_font,

@@ -423,12 +423,12 @@ namespace AskMyAvatar
 
                 while (full_string != null)
                 {
-                    // Blank, CATEGORY and VERSION lines add no entry, so question indices count
-                    // only real question lines. Reordering the file changes which saved state
-                    // belongs to which question.
+                    // Blank (or only spaces and tabs), CATEGORY and VERSION lines add no entry, so
+                    // question indices count only real question lines. Reordering the file changes
+                    // which saved state belongs to which question.
                     if (full_string.StartsWith("CATEGORY") ||
                         full_string.StartsWith("VERSION") ||
-                        full_string == "")
+                        full_string.Trim() == "")
                     {
                         // Skip any category
                         full_string = sr.ReadLine();

@@ -477,6 +477,8 @@ namespace AskMyAvatar
             }
 
             mCurrentScoreboardPage = mCurrentScoreboardPage + 1;
+            // Another page is shown, so the friends page cached from the last one is refilled.
+            mAlreadyFilledInFriendsList = false;
 
             if (mDataDisplaying == DataDisplaying.DATA_DISPLAYING__SCOREBOARD) 
             {
@@ -511,6 +513,7 @@ namespace AskMyAvatar
             }
         
             mCurrentScoreboardPage = mCurrentScoreboardPage - 1;
+            mAlreadyFilledInFriendsList = false;
 
             if (mDataDisplaying == DataDisplaying.DATA_DISPLAYING__SCOREBOARD) 
             {
@@ -882,8 +885,8 @@ namespace AskMyAvatar
                 // If this is the filtered list, use the filtered list function
                 pageIndex = mCurrentScoreboardPage;
 
-                // In friends view the first filled page is cached in mFriendsList, and later
-                // frames reuse it until a non-friends view clears the flag.
+                // In friends view the filled page is cached in mFriendsList, and later frames
+                // reuse it until a page change or a non-friends view clears the flag.
                 if (mFilterState == FilterActions.SCOREBOARD_FILTER_FRIENDS)	// etc. 
                 {
                     if (AskMyAvatarGame.IsUserSignedInToLive() == true)
@@ -1085,7 +1088,7 @@ namespace AskMyAvatar
                     posToDraw = new Vector2(draw_pos_x, draw_pos_y);
 
                     //** Align this string based on its right edge (it's right aligned)
-                    Vector2 draw_string_measurement = font.MeasureString(draw_out);
+                    Vector2 draw_string_measurement = AskMyAvatarGame.mcFont_18.MeasureString(draw_out);
                     // Subtracting the full measured size anchors the text's bottom-right corner at
                     // the outline point.
                     posToDraw -= draw_string_measurement;

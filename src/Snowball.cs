@@ -148,7 +148,8 @@ namespace AskMyAvatar
             DisableAllSnowballs();
 
             // The particle system is created only once, even if LoadContent runs again. The
-            // snowball list, however, gets MAX_SNOWBALLS new entries on every call.
+            // snowball list gets MAX_SNOWBALLS new entries on every call; UnloadContent empties
+            // it.
             if (mcExplosionDebrisParticleSystem == null)
             {
                 // Create and set-up the Explosion Debris Particle System
@@ -168,10 +169,13 @@ namespace AskMyAvatar
         {
             for (int index = 0; index < mSnowballInfo.Count; index++)
             {
-                // Init is called on a copy from the list indexer, so the stored entries keep their
-                // objects.
-                mSnowballInfo[index].Init();
+                // Each ball's mesh and collider leave the scene, and the collider its handler.
+                AskMyAvatarGame.mSceneInterface.ObjectManager.Remove(mSnowballInfo[index].mSnowballObject);
+                AskMyAvatarGame.mSceneInterface.ObjectManager.Remove(mSnowballInfo[index].mSnowballCollider);
+                mSnowballInfo[index].mSnowballCollider.CollisionReactEvent -= OnSnowballCollision;
             }
+            // The pool is emptied, so LoadContent builds MAX_SNOWBALLS entries anew.
+            mSnowballInfo.Clear();
 
             if (mcExplosionDebrisParticleSystem != null)
             {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
@@ -91,7 +92,9 @@ namespace AskMyAvatar.Tests
 
         // PLAY loads the park: the play field's objects stand in the scene by their names, inside
         // the park and out of reach from the player's start; the questions are those of the
-        // questions file, the avatars' names those of the names file, and avatars come to the park.
+        // questions file, the avatars' names those of the names file, and avatars come to the park,
+        // a Live friend's among them under the friend's gamertag, until every slot is filled. An
+        // avatar whose loading fails leaves the avatars loaded before it in place.
         [Fact]
         public void Play_LoadsTheParkWithItsObjectsQuestionsAndAvatars()
         {
@@ -99,6 +102,10 @@ namespace AskMyAvatar.Tests
             {
                 AskMyAvatarGame game = test.Game;
                 test.ToPark();
+                AvatarLoaderXbox loader = game.mAvatarManager.mAvatarLoader;
+                // the player's friends list, as the friends service would hand it in
+                FriendGamer friend = (FriendGamer)Activator.CreateInstance(typeof(FriendGamer), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { "SnowFriend" }, null);
+                loader.mFriendsList = (FriendCollection)Activator.CreateInstance(typeof(FriendCollection), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { new List<FriendGamer> { friend } }, null);
 
                 List<SceneEntity> entities = new List<SceneEntity>();
                 game.mSceneInterface.ObjectManager.FindFast(entities);
@@ -129,6 +136,17 @@ namespace AskMyAvatar.Tests
                 Assert.Equal(avatar_names[1], game.mAvatarManager.mAvatarLoader.mFemaleNames[0]);
 
                 test.RunUntil(() => game.mAvatarManager.mAvatars.Count(avatar => avatar.IsActive()) > 2);
+                test.RunUntil(() => loader.mAvatarLoadingState == AvatarLoaderBase.eAvatarLoadingState.AVATAR_LOADING_STATE__DONE, 30.0f);
+                Assert.Single(game.mAvatarManager.mAvatars, avatar => avatar.mSunburnsAvatarObject.Name == "SnowFriend");
+
+                // the scene fails the avatar's submit
+                AvatarManagerBase.tAvatarInfo last_avatar = game.mAvatarManager.mAvatars.Last();
+                SceneInterface scene = game.mSceneInterface;
+                game.mSceneInterface = null;
+                Assert.False(loader.LoadAvatar(game.mAvatarManager.mAvatars.Count, AvatarDescription.CreateRandom(), Vector3.Zero, 0.0f, "Failed"));
+                game.mSceneInterface = scene;
+                Assert.Equal(Globals.MAX_AVATARS, game.mAvatarManager.mAvatars.Count);
+                Assert.Same(last_avatar.mSunburnsAvatarObject, game.mAvatarManager.mAvatars.Last().mSunburnsAvatarObject);
             }
         }
 
