@@ -267,13 +267,11 @@ namespace AskMyAvatar
       for (int i = 0; i < this.mAvatars.Count; i++)
       {
         DisableAvatar(i);
-        this.AskMyAvatarGame.mSceneInterface.AvatarManager.Remove(this.mAvatars[i].mSunburnsAvatarObject);
       }
 
-      // Besides disabling, this empties the list and takes the avatars out of the scene, so
-      // every avatar index held elsewhere, the player's too, is no longer valid.
-      this.mAvatars.Clear();
-      mSignedInPlayerIndex = INVALID_AVATAR_INDEX;
+      // Besides disabling, this unloads the avatars: they leave the list and the scene, so every
+      // avatar index held elsewhere, the player's too, is no longer valid.
+      UnloadAvatars();
     }
 
     public void DisableAllAvatars_ExceptPlayer()
