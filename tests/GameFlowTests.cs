@@ -101,7 +101,12 @@ namespace AskMyAvatar.Tests
             using (TestGame test = new TestGame())
             {
                 AskMyAvatarGame game = test.Game;
-                test.ToPark();
+                test.ToMainMenu();
+                // read at press start, before any avatar takes a name from them
+                string[] avatar_names = File.ReadLines(Path.Combine("Content", "AvatarNames", "default_names.txt")).ElementAt(1).Split('\t');
+                Assert.Equal(avatar_names[0], game.mAvatarManager.mAvatarLoader.mMaleNames[0]);
+                Assert.Equal(avatar_names[1], game.mAvatarManager.mAvatarLoader.mFemaleNames[0]);
+                test.Play();
                 AvatarLoaderXbox loader = game.mAvatarManager.mAvatarLoader;
                 // the player's friends list, as the friends service would hand it in
                 FriendGamer friend = (FriendGamer)Activator.CreateInstance(typeof(FriendGamer), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { "SnowFriend" }, null);
@@ -131,10 +136,6 @@ namespace AskMyAvatar.Tests
                 Assert.Equal(questions.Length, manager.mQuestions.Count);
                 Assert.Equal(questions[0], manager.GetQuestionFromIndex(0, false, false));
                 Assert.Equal(questions.Length, manager.mQuestionsAvailable.Count);
-                string[] avatar_names = File.ReadLines(Path.Combine("Content", "AvatarNames", "default_names.txt")).ElementAt(1).Split('\t');
-                Assert.Equal(avatar_names[0], game.mAvatarManager.mAvatarLoader.mMaleNames[0]);
-                Assert.Equal(avatar_names[1], game.mAvatarManager.mAvatarLoader.mFemaleNames[0]);
-
                 test.RunUntil(() => game.mAvatarManager.mAvatars.Count(avatar => avatar.IsActive()) > 2);
                 test.RunUntil(() => loader.mAvatarLoadingState == AvatarLoaderBase.eAvatarLoadingState.AVATAR_LOADING_STATE__DONE, 30.0f);
                 Assert.Single(game.mAvatarManager.mAvatars, avatar => avatar.mSunburnsAvatarObject.Name == "SnowFriend");

@@ -144,6 +144,12 @@ namespace AskMyAvatar.Tests
         public void ToPark()
         {
             ToMainMenu();
+            Play();
+        }
+
+        // PLAY on the main menu, as ToPark takes it.
+        public void Play()
+        {
             Press(Keys.Enter);
             RunUntil(() => IsOnScreen(AskMyAvatarGame.Actions.GAMESTATE_GAME));
             Assert.True(Game.IsPauseMenuEnabled());
