@@ -31,7 +31,7 @@ namespace AskMyAvatar
             Height = 1.0f;
 
 
-            mAvatarIndexAttachedTo = -1;
+            mAvatarIndexAttachedTo = AvatarManagerBase.INVALID_AVATAR_INDEX;
         }
     }
 }

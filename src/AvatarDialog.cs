@@ -39,7 +39,7 @@ namespace AskMyAvatar
         QuestionManager mQuestionManager; //DONT INIT HERE!
 
         string mCurrentMessageText = "";
-        public int mAvatarIndex = -1;
+        public int mAvatarIndex = AvatarManagerBase.INVALID_AVATAR_INDEX;
 
         /// <summary>
         /// Read as milliseconds. The first press after the dialog opens is ignored, so the press
@@ -154,7 +154,7 @@ namespace AskMyAvatar
             mQuestionManager = this.AskMyAvatarGame.mPlayField.mQuestionManager;
             mAvatarDialogEnabled = false;
             mCurrentMessageText = "";
-            mAvatarIndex = -1;
+            mAvatarIndex = AvatarManagerBase.INVALID_AVATAR_INDEX;
             mMessageFont = this.AskMyAvatarGame.mcFont_12;
             mProcessInputTimer = TimeSpan.Zero;
             mDialogOwner = eDialogOwner.DIALOG_OWNER__AVATAR;
@@ -370,11 +370,11 @@ namespace AskMyAvatar
                 }
                 else if (mDialogOwner == eDialogOwner.DIALOG_OWNER__POSTBOX)
                 {
-                    draw_name = "POSTBOX";
+                    draw_name = Globals.POSTBOX_NAME;
                 }
                 else if (mDialogOwner == eDialogOwner.DIALOG_OWNER__SNOWMAN)
                 {
-                    draw_name = "SNOWMAN";
+                    draw_name = Globals.SNOWMAN_DIALOG_HEADER;
                 }
 
 
@@ -446,7 +446,7 @@ namespace AskMyAvatar
             bool yes_button = false;
 
 
-            int avatar_question_index = -1;
+            int avatar_question_index = Globals.INVALID_QUESTION_INDEX;
             if (mDialogOwner == eDialogOwner.DIALOG_OWNER__AVATAR)
             {
                 // The avatar's question index is read before any input is handled. It is passed to

@@ -141,7 +141,7 @@ namespace AskMyAvatar
 
     public int mSignedInPlayerIndex = INVALID_AVATAR_INDEX;
     // all avatars have stat structs regardless if the device is instanced on the pc or xbox
-    public List<tAvatarInfo> mAvatars = new List<tAvatarInfo>(30+1);
+    public List<tAvatarInfo> mAvatars = new List<tAvatarInfo>(Globals.MAX_AVATARS);
 
     public AvatarLoaderXbox mAvatarLoader;
     public AvatarAnimatorXbox mAvatarAnimator;
@@ -577,10 +577,10 @@ namespace AskMyAvatar
       // ------------------------
 
       // also dont let the avatar walk away too far from his pen by testing where he will be after this step
-      if ((new_pos.X < 6.0f) ||
-          (new_pos.X > 73.0f) ||
-          (new_pos.Z < -62.0f) ||
-          (new_pos.Z > -5.0f))
+      if ((new_pos.X < Globals.HARD_WORLD_BOUNDS__LEFT) ||
+          (new_pos.X > Globals.HARD_WORLD_BOUNDS__RIGHT) ||
+          (new_pos.Z < Globals.HARD_WORLD_BOUNDS__TOP) ||
+          (new_pos.Z > Globals.HARD_WORLD_BOUNDS__BOTTOM))
       {
         StopWalking(ref avatar_info, avatar_index);
         // since we call stop walking the animations will stop, so we dont want to "start them" again, so skip the write back below.

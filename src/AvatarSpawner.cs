@@ -218,7 +218,7 @@ namespace AskMyAvatar
                     {
                         // The player check runs only when a signed-in index is set and lies inside
                         // the avatar list.
-                        if ((AskMyAvatarGame.mAvatarManager.mSignedInPlayerIndex != -1) &&
+                        if ((AskMyAvatarGame.mAvatarManager.mSignedInPlayerIndex != AvatarManagerBase.INVALID_AVATAR_INDEX) &&
                             (AskMyAvatarGame.mAvatarManager.mSignedInPlayerIndex < AskMyAvatarGame.mAvatarManager.mAvatars.Count))
                         {
                             SynapseGaming.LightingSystem.Rendering.Avatar player_avatar = AskMyAvatarGame.mAvatarManager.mAvatars[AskMyAvatarGame.mAvatarManager.mSignedInPlayerIndex].mSunburnsAvatarObject;

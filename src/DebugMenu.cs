@@ -151,7 +151,7 @@ namespace AskMyAvatar
         /// -1 means no question is forced. LEFT and RIGHT keep it in -1..500, giving 502 states.
         /// LEFT from -1 wraps to 500, and RIGHT stops at 500.
         /// </summary>
-        public int mForceQuestionIndex = -1;
+        public int mForceQuestionIndex = Globals.INVALID_QUESTION_INDEX;
 
         //================================================================================
         //================================================================================
@@ -428,14 +428,14 @@ namespace AskMyAvatar
                 if (this.mCurrentDebugPage.mPageType == eDebugPageTypes.DEBUG_PAGE_TYPE__QUESTIONS && i == OPTION__FORCE_QUESTION)
                 {
                     string question_text = "<NONE>";
-                    if (this.mForceQuestionIndex != -1)
+                    if (this.mForceQuestionIndex != Globals.INVALID_QUESTION_INDEX)
                     {
                         question_text = "'" + this.AskMyAvatarGame.mPlayField.mQuestionManager.GetQuestionFromIndex(this.mForceQuestionIndex, false, true) + "'";
                     }
 
                     // The index is shown one-based over a fixed 501. For example, -1 shows "0 /
                     // 501" with <NONE>, and 500 shows "501 / 501".
-                    text = text + "< " + (this.mForceQuestionIndex + 1) + " / " + 501 + " >\n\n" + question_text;
+                    text = text + "< " + (this.mForceQuestionIndex + 1) + " / " + Globals.MAX_QUESTIONS + " >\n\n" + question_text;
                 }
 
                 // Black copy offset by one pixel, drawn first so the coloured text sits on top as
@@ -519,7 +519,7 @@ namespace AskMyAvatar
                 // LEFT does nothing.
                 if (this.mCurrentDebugPage.mPageType == eDebugPageTypes.DEBUG_PAGE_TYPE__QUESTIONS && this.mCurrentDebugPage.mCurrentLine == OPTION__FORCE_QUESTION)
                 {
-                    if (this.mForceQuestionIndex > -1)
+                    if (this.mForceQuestionIndex > Globals.INVALID_QUESTION_INDEX)
                     {
                         this.mForceQuestionIndex--;
                     }

@@ -108,23 +108,23 @@ namespace AskMyAvatar
                 {
                     AskMyAvatarGame.mPlayField.mSnowman.mSnowmanObject = scene_object;
                 }
-                else if (scene_object.Name == "Snowman_Carrot")
+                else if (scene_object.Name == Globals.SNOWMAN_PART_NAME_CARROT)
                 {
                     AskMyAvatarGame.mPlayField.mSnowman.mCarrotObject = scene_object;
                 }
-                else if (scene_object.Name == "Snowman_Coal")
+                else if (scene_object.Name == Globals.SNOWMAN_PART_NAME_COAL)
                 {
                     AskMyAvatarGame.mPlayField.mSnowman.mCoalObject = scene_object;
                 }
-                else if (scene_object.Name == "Snowman_Scarf")
+                else if (scene_object.Name == Globals.SNOWMAN_PART_NAME_SCARF)
                 {
                     AskMyAvatarGame.mPlayField.mSnowman.mScarfObject = scene_object;
                 }
-                else if (scene_object.Name == "Snowman_Hat")
+                else if (scene_object.Name == Globals.SNOWMAN_PART_NAME_HAT)
                 {
                     AskMyAvatarGame.mPlayField.mSnowman.mHatObject = scene_object;
                 }
-                else if (scene_object.Name == "Snowman_Buttons")
+                else if (scene_object.Name == Globals.SNOWMAN_PART_NAME_BUTTONS)
                 {
                     AskMyAvatarGame.mPlayField.mSnowman.mButtonsObject = scene_object;
                 }
@@ -150,11 +150,11 @@ namespace AskMyAvatar
                     || scene_object.Name == "FountainBottoM"
                     || scene_object.Name == "FountainLights"
                     || scene_object.Name == "HotSquare"
-                    || scene_object.Name == "Snowman_Carrot"
-                    || scene_object.Name == "Snowman_Coal"
-                    || scene_object.Name == "Snowman_Scarf"
-                    || scene_object.Name == "Snowman_Hat"
-                    || scene_object.Name == "Snowman_Buttons"
+                    || scene_object.Name == Globals.SNOWMAN_PART_NAME_CARROT
+                    || scene_object.Name == Globals.SNOWMAN_PART_NAME_COAL
+                    || scene_object.Name == Globals.SNOWMAN_PART_NAME_SCARF
+                    || scene_object.Name == Globals.SNOWMAN_PART_NAME_HAT
+                    || scene_object.Name == Globals.SNOWMAN_PART_NAME_BUTTONS
                     )
                 {
                         // The snowman parts are linked to the play field above and still removed

@@ -75,7 +75,7 @@ namespace AskMyAvatar
         //
         public void Init()
         {
-            mFadeToBlackTransparency = 0.0f;
+            mFadeToBlackTransparency = FADE_TO_BLACK_MIN_TRANSPARENCY;
             mFadeToBlack = false; ;
             mFadeFromBlack = false;
             mIsFullyBlack = false;
@@ -123,11 +123,11 @@ namespace AskMyAvatar
             else if (mFadeFromBlack == true)
             {
                 // check if fully faded out
-                if (mFadeToBlackTransparency - ((float)game_time.ElapsedGameTime.TotalSeconds * speed) < 0.0f)
+                if (mFadeToBlackTransparency - ((float)game_time.ElapsedGameTime.TotalSeconds * speed) < FADE_TO_BLACK_MIN_TRANSPARENCY)
                 {
                     // Clamped at 0 and the fade-out ends here. mIsFullyBlack was already cleared
                     // on an earlier frame, unless a single step took the whole fade out.
-                    mFadeToBlackTransparency = 0.0f;
+                    mFadeToBlackTransparency = FADE_TO_BLACK_MIN_TRANSPARENCY;
                     mFadeFromBlack = !mFadeFromBlack;
                     //
                     return;
@@ -300,7 +300,7 @@ namespace AskMyAvatar
             mFadeToBlack = true;
             mFadeFromBlack = false;
             mFadeToBlackReturnFunction = fade_to_black_return_function;
-            mFadeToBlackTransparency = 0.0f;
+            mFadeToBlackTransparency = FADE_TO_BLACK_MIN_TRANSPARENCY;
             mFadeToBlackSpeed = speed;
         }
         //

@@ -232,7 +232,7 @@ namespace AskMyAvatar
 			}
 
 			// start the Idle animation for the avatar, only if the avatars were loaded
-			if (AskMyAvatarGame.mAvatarManager.mSignedInPlayerIndex != -1
+			if (AskMyAvatarGame.mAvatarManager.mSignedInPlayerIndex != AvatarManagerBase.INVALID_AVATAR_INDEX
 				&& AskMyAvatarGame.mAvatarManager.mAvatars != null
 				&& AskMyAvatarGame.mAvatarManager.mAvatars.Count > 0)
 			{

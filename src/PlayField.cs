@@ -190,7 +190,7 @@ namespace AskMyAvatar
             }
 
             // not using avatars yet
-            if (AskMyAvatarGame.mAvatarManager.mSignedInPlayerIndex == -1)
+            if (AskMyAvatarGame.mAvatarManager.mSignedInPlayerIndex == AvatarManagerBase.INVALID_AVATAR_INDEX)
             {
                 return;
             }
@@ -420,8 +420,8 @@ namespace AskMyAvatar
 
             // The debug line is scaled by 100, the same factor used for the hot square position.
             // This scaling affects only the debug line, not the ray.
-            from *= 100;
-            to *= 100;
+            from *= Globals.WORLD_SCALE_MULTIPLIER;
+            to *= Globals.WORLD_SCALE_MULTIPLIER;
             AskMyAvatarGame.SetDebugLine(from, to, Color.Red);
 
             float? intersects;
@@ -505,9 +505,9 @@ namespace AskMyAvatar
                 
                 // An avatar turns toward the player if within 1.3 units, or within 3.0 units and
                 // inside the player's 45 degree view cone.
-                if (dist < 1.3f ||
-                    (dist < 3.0f && 
-                     IsAvatarInPlayersCone(i, 45.0f) == true))
+                if (dist < Globals.PLAYER_DISTANCE_TO_AVATAR_BEFORE_DISPLAYING_MESSAGE ||
+                    (dist < Globals.AVATAR_NOT_TOO_CLOSE_TO_PLAYER_BUT_CAN_BE_SEEN && 
+                     IsAvatarInPlayersCone(i, Globals.ANGLE_OF_CONE_FOR_PLAYER_ENGAGING_AVATAR) == true))
                 {
                     Vector3 direction = Vector3.Normalize( avatar_pos - player_pos );
                     direction.Y = 0;
@@ -567,10 +567,10 @@ namespace AskMyAvatar
                 float dist = Vector3.Distance(player_pos, avatar_pos);
 
                 // if player is still within distance, then reset the timer on the message to disappear
-                if (dist < 1.3f)
+                if (dist < Globals.PLAYER_DISTANCE_TO_AVATAR_BEFORE_DISPLAYING_MESSAGE)
                 {
                     AvatarManagerBase.tAvatarInfo avatar_helper = AskMyAvatarGame.mAvatarManager.mAvatars[avatar_index];
-                    avatar_helper.mTimeForNewMessageTimer = TimeSpan.FromSeconds(30);
+                    avatar_helper.mTimeForNewMessageTimer = TimeSpan.FromSeconds(Globals.NUM_SECONDS_FOR_AVATAR_TO_RETAIN_MESSAGE);
                     AskMyAvatarGame.mAvatarManager.mAvatars[avatar_index] = avatar_helper;
                 }
                 // if the player is not in the radius anymore, kill the dialog                
@@ -605,7 +605,7 @@ namespace AskMyAvatar
                     Vector3 avatar_pos = AskMyAvatarGame.mAvatarManager.mAvatars[i].mPosition;
                     float dist = Vector3.Distance(player_pos, avatar_pos);
 
-                    if (dist < 1.3f)
+                    if (dist < Globals.PLAYER_DISTANCE_TO_AVATAR_BEFORE_DISPLAYING_MESSAGE)
                     {
                         AvatarManagerBase.tAvatarInfo avatar_helper = AskMyAvatarGame.mAvatarManager.mAvatars[i];
                         avatar_helper.mSunburnsAvatarObject.Visibility = ObjectVisibility.RenderedAndShadowed;
@@ -645,7 +645,7 @@ namespace AskMyAvatar
                                 
                                 // since each avatar is asking a different set of questions,
                                 // when each avatar hits max number of questions, we need to bail
-                                if (question_index == -1)
+                                if (question_index == Globals.INVALID_QUESTION_INDEX)
                                 {
                                     break;
                                 }
@@ -674,7 +674,7 @@ namespace AskMyAvatar
 
                             // Starts the 30 second window during which coming back to this avatar
                             // reopens the same question.
-                            avatar_helper.mTimeForNewMessageTimer = TimeSpan.FromSeconds(30);
+                            avatar_helper.mTimeForNewMessageTimer = TimeSpan.FromSeconds(Globals.NUM_SECONDS_FOR_AVATAR_TO_RETAIN_MESSAGE);
                             AskMyAvatarGame.mAvatarManager.mAvatars[i] = avatar_helper;
 
                             return;
@@ -803,7 +803,7 @@ namespace AskMyAvatar
             mHotSquare.mPosition = avatar_pos;
             // The avatar's position is scaled by 100 into the render scale used for the hot
             // square, then lifted 2 units above it.
-            mHotSquare.mPosition *= 100;
+            mHotSquare.mPosition *= Globals.WORLD_SCALE_MULTIPLIER;
             mHotSquare.mPosition.Y += 2;
 
             mHotSquare.mSceneObj.Visibility = ObjectVisibility.RenderedOnly;
@@ -827,7 +827,7 @@ namespace AskMyAvatar
             // Spin goes down by elapsed milliseconds times a frame-based factor. Negative values
             // wrap by adding 360, which keeps the angle within 0 to 360 for steps under a full
             // turn.
-            mHotSquare.mSpin -= game_time.ElapsedGameTime.Milliseconds * AskMyAvatarGame.GetFrameBasedTimer(game_time, 0.15f);
+            mHotSquare.mSpin -= game_time.ElapsedGameTime.Milliseconds * AskMyAvatarGame.GetFrameBasedTimer(game_time, Globals.HOT_SQUARE_SPIN_SPEED);
             if (mHotSquare.mSpin < 0.0f)
             {
                 mHotSquare.mSpin = 360.0f + mHotSquare.mSpin;
@@ -883,7 +883,7 @@ namespace AskMyAvatar
 
         public void ResetPlayerPosition()
         {
-            if (AskMyAvatarGame.mAvatarManager.mSignedInPlayerIndex != -1 && 
+            if (AskMyAvatarGame.mAvatarManager.mSignedInPlayerIndex != AvatarManagerBase.INVALID_AVATAR_INDEX && 
                 AskMyAvatarGame.mAvatarManager.mAvatars.Count > AskMyAvatarGame.mAvatarManager.mSignedInPlayerIndex &&
                 AskMyAvatarGame.mPlayerCollider != null)
             {

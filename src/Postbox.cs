@@ -84,7 +84,7 @@ namespace AskMyAvatar
             {
                 //
                 // Player is in dialog attached to postbox.. but we should disengage if the player has walked away.
-                if (distance_to_postbox >= 1.3f)
+                if (distance_to_postbox >= Globals.PLAYER_DISTANCE_TO_POSTBOX_BEFORE_DISPLAYING_MESSAGE)
                 {
                     DisengageFromPostbox(game_time, ignore_postbox_until_player_walks_away: false);
 
@@ -99,7 +99,7 @@ namespace AskMyAvatar
             {
                 //
                 // See if player has walked away.
-                if (distance_to_postbox >= 1.3f)
+                if (distance_to_postbox >= Globals.PLAYER_DISTANCE_TO_POSTBOX_BEFORE_DISPLAYING_MESSAGE)
                 {
                     mIgnorePostboxUntilPlayerWalksAway = false;
                 }
@@ -112,17 +112,17 @@ namespace AskMyAvatar
                 return;
             }
 
-            if (distance_to_postbox < 1.3f &&
+            if (distance_to_postbox < Globals.PLAYER_DISTANCE_TO_POSTBOX_BEFORE_DISPLAYING_MESSAGE &&
                 mIgnorePostboxUntilPlayerWalksAway == false)
             {
                 // The camera FOV is set before the dialog opens; DisengageFromPostbox restores the
                 // in-game FOV.
                 AskMyAvatarGame.SetCameraFOVToReach_QUESTIONS(game_time);
 
-                String message = "Would you like to mail an\ninvitation to your friends?";
+                String message = Globals.POSTBOX_GAME_INVITE_MESSAGE;
                 // This runs every frame while the conditions hold; the dialog-attached-to-postbox
                 // check above returns early once it is open.
-                AskMyAvatarGame.EnableAvatarDialog(message, AvatarDialog.eDialogOwner.DIALOG_OWNER__POSTBOX, -1);
+                AskMyAvatarGame.EnableAvatarDialog(message, AvatarDialog.eDialogOwner.DIALOG_OWNER__POSTBOX, AvatarManagerBase.INVALID_AVATAR_INDEX);
             }
 
         }
@@ -161,7 +161,7 @@ namespace AskMyAvatar
                             // Passing no recipients leaves the choice of recipients to the player
                             // in the compose screen.
                             IEnumerable<Gamer> recipients = null;
-                            Guide.ShowComposeMessage(AskMyAvatarGame.GetPlayerIndex(), "Season's Greetings from Ask My Avatar (Winter)!", recipients);
+                            Guide.ShowComposeMessage(AskMyAvatarGame.GetPlayerIndex(), Globals.GAME_INVITE_MESSAGE, recipients);
                         }
                     }
                 }

@@ -40,11 +40,11 @@ namespace AskMyAvatar
             }
         }
 
-        public List<tQuestionsInfo> mQuestions = new List<tQuestionsInfo>(501);
+        public List<tQuestionsInfo> mQuestions = new List<tQuestionsInfo>(Globals.MAX_QUESTIONS);
 
 
         // This is a collection of indices that refer to entries in the mQuestions:
-        public List<int> mQuestionsAvailable = new List<int>(501);
+        public List<int> mQuestionsAvailable = new List<int>(Globals.MAX_QUESTIONS);
 
         public bool mNoMoreQuestionsToView = false;
 
@@ -100,7 +100,7 @@ namespace AskMyAvatar
             question_index = mQuestionsAvailable[a_mapped_array_index];
             // The debug menu's Force Question asks its question in place of the random one, when
             // the question list holds it.
-            if (this.AskMyAvatarGame.mDebugMenu.mForceQuestionIndex > -1 && this.AskMyAvatarGame.mDebugMenu.mForceQuestionIndex < mQuestions.Count)
+            if (this.AskMyAvatarGame.mDebugMenu.mForceQuestionIndex > Globals.INVALID_QUESTION_INDEX && this.AskMyAvatarGame.mDebugMenu.mForceQuestionIndex < mQuestions.Count)
                 question_index = this.AskMyAvatarGame.mDebugMenu.mForceQuestionIndex;
             SetQuestionState(question_index, eQuestionState.QUESTION_STATE__DISPLAYED);
 
@@ -137,7 +137,7 @@ namespace AskMyAvatar
 
             // This is a struct copy, so the changed timers take effect only after it is written
             // back into mAvatars below.
-            avatar_info.mTimeUntilMessageDisplay = TimeSpan.FromSeconds(30); // This will get decremented from the Update() method.
+            avatar_info.mTimeUntilMessageDisplay = TimeSpan.FromSeconds(Globals.NUM_SECONDS_UNTIL_AVATAR_CAN_DISPLAY_MESSAGE_AGAIN); // This will get decremented from the Update() method.
             avatar_info.mTimeForNewMessageTimer = TimeSpan.Zero;
 
             this.AskMyAvatarGame.mAvatarManager.mAvatars[avatar_index] = avatar_info;
@@ -151,7 +151,7 @@ namespace AskMyAvatar
             // debug-forced index was never in the list, which is why the error is skipped when
             // mForceQuestionIndex is set.
             bool success = mQuestionsAvailable.Remove(question_index);
-            if (success == false && this.AskMyAvatarGame.mDebugMenu.mForceQuestionIndex <= -1)
+            if (success == false && this.AskMyAvatarGame.mDebugMenu.mForceQuestionIndex <= Globals.INVALID_QUESTION_INDEX)
             {
                 if (AskMyAvatarGame.Get_IsPlayerAllowedToSeeDetailedOnlineInfo() == true)
                 {
@@ -273,7 +273,7 @@ namespace AskMyAvatar
                 try
                 {
                     // The message is wrapped to a width of 450 using the avatar dialog's font.
-                    message = WordWrapper.WordWrap(message, 450, this.AskMyAvatarGame.mAvatarDialog.mMessageFont);
+                    message = WordWrapper.WordWrap(message, Globals.MAX_WITDH_FOR_WORD_WRAPPING, this.AskMyAvatarGame.mAvatarDialog.mMessageFont);
                 }
                 catch 
                 {
@@ -438,9 +438,9 @@ namespace AskMyAvatar
                         full_string = full_string.Trim();
                         
                         // catch gifted non-breaking spaces
-                        if (full_string.Contains("\u00A0"))
+                        if (full_string.Contains(AvatarManagerBase.BAD_SPACE))
                         {
-                            full_string = full_string.Replace("\u00A0", " ");
+                            full_string = full_string.Replace(AvatarManagerBase.BAD_SPACE, " ");
                         }
 
                         tQuestionsInfo info = new tQuestionsInfo();

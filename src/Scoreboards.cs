@@ -247,10 +247,10 @@ namespace AskMyAvatar
 
             // Page count covering a 5000-entry list at 13 rows a page: 5000 / 13 is 384 in integer
             // math.
-            MAX_VIEWABLE_PAGES = 5000 / MAX_SCORE_ENTRIES_IN_LARGE_VIEW;
+            MAX_VIEWABLE_PAGES = Globals.MAX_SCOREBOARD_ENTRIES_COUNT_PER_GAME_MODE / MAX_SCORE_ENTRIES_IN_LARGE_VIEW;
 
             //*** If there is some clipping, add another page ***
-            if ((5000.0f / MAX_SCORE_ENTRIES_IN_LARGE_VIEW) > MAX_VIEWABLE_PAGES)
+            if (((float)Globals.MAX_SCOREBOARD_ENTRIES_COUNT_PER_GAME_MODE / MAX_SCORE_ENTRIES_IN_LARGE_VIEW) > MAX_VIEWABLE_PAGES)
             {
                 MAX_VIEWABLE_PAGES = MAX_VIEWABLE_PAGES + 1;
             }
@@ -293,7 +293,7 @@ namespace AskMyAvatar
                 // How many different game modes?
                 int num_game_modes = 1;
                 // Sized to hold the same 5000 entries that MAX_VIEWABLE_PAGES is computed from.
-                int list_size_in_memory = 5000;	// The list size in memory should be a bit larger than the number of pages
+                int list_size_in_memory = Globals.MAX_SCOREBOARD_ENTRIES_COUNT_PER_GAME_MODE;	// The list size in memory should be a bit larger than the number of pages
                 mScores = new TopScoreListContainer(num_game_modes, list_size_in_memory, AskMyAvatarGame);
             }
         }
@@ -372,7 +372,7 @@ namespace AskMyAvatar
             {
                 // Adds 5000 generated players, matching the in-memory list size, then saves once
                 // at the end.
-                for (int i = 0; i < 5000; i++)
+                for (int i = 0; i < Globals.MAX_SCOREBOARD_ENTRIES_COUNT_PER_GAME_MODE; i++)
                 {
                     DEBUG_AddOneScoreEntry(i);
                 }
@@ -393,7 +393,7 @@ namespace AskMyAvatar
             string randomInfoString = "";
 
             // Figure out a random string of information
-            for (int index = 0; index < 501; index++)
+            for (int index = 0; index < Globals.MAX_QUESTIONS; index++)
             {
                 int intToUse = (int)QuestionManager.eQuestionState.QUESTION_STATE__NOT_DISPLAYED;
 

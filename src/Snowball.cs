@@ -424,7 +424,7 @@ namespace AskMyAvatar
                 if (avatar_collider.mAvatarIndexAttachedTo < 0 || avatar_collider.mAvatarIndexAttachedTo >= AskMyAvatarGame.mAvatarManager.mAvatars.Count) return;
                 //
                 AvatarManagerBase.tAvatarInfo avatar_info_to_modify = AskMyAvatarGame.mAvatarManager.mAvatars[avatar_collider.mAvatarIndexAttachedTo];
-                avatar_info_to_modify.mHitBySnowballTimer = TimeSpan.FromSeconds(5.0);
+                avatar_info_to_modify.mHitBySnowballTimer = TimeSpan.FromSeconds(Globals.NUM_SECONDS_TO_SHOW_EXCLAMATION_WHEN_HIT_BY_SNOWBALL);
                 AskMyAvatarGame.mAvatarManager.StopWalking(ref avatar_info_to_modify, avatar_collider.mAvatarIndexAttachedTo);
                 //
                 // Set Avatar rotation to face back towards player
@@ -448,7 +448,7 @@ namespace AskMyAvatar
                     avatar_info_to_modify.mWasHitBySnowball = true;
                     mSnowballHitsInfo.mNumberOfAvatarsHitBySnowball += 1;
                     //
-                    int num_avatars_hit_total = 31;
+                    int num_avatars_hit_total = Globals.MAX_AVATARS;
                     if (AskMyAvatarGame.mAvatarManager.mAvatarLoader.mAvatarLoadingState == AvatarLoaderBase.eAvatarLoadingState.AVATAR_LOADING_STATE__DONE)
                     {
                         num_avatars_hit_total = AskMyAvatarGame.mAvatarManager.mAvatars.Count;

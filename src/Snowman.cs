@@ -103,7 +103,7 @@ namespace AskMyAvatar
 
             float player_distance_to_objective = Vector3.Distance(player_position, objective_position);
 
-            const float ACTIVATE_OBJECTIVE_MIN_DISTANCE = 1.3f;        // distance in feet
+            const float ACTIVATE_OBJECTIVE_MIN_DISTANCE = Globals.PLAYER_DISTANCE_TO_PRESENT_BEFORE_OPENING_IT;        // distance in feet
 
             // The part count check stops a pickup once every part has been handed out.
             if (player_distance_to_objective < ACTIVATE_OBJECTIVE_MIN_DISTANCE && mSnowmanPartsFoundInPresents.Count > 0)
@@ -125,25 +125,25 @@ namespace AskMyAvatar
                 // A part whose Name matches none of these keeps the empty text.
                 string part_name = "";
 
-                if(mSnowmanPartPlayerIsCarrying.Name == "Snowman_Carrot")
+                if(mSnowmanPartPlayerIsCarrying.Name == Globals.SNOWMAN_PART_NAME_CARROT)
                 {
-                    part_name = "a Carrot!";
+                    part_name = Globals.PICKUP_MESSAGE_FOR_CARROT;
                 }
-                else if (mSnowmanPartPlayerIsCarrying.Name == "Snowman_Coal")
+                else if (mSnowmanPartPlayerIsCarrying.Name == Globals.SNOWMAN_PART_NAME_COAL)
                 {
-                    part_name = "Coal!";
+                    part_name = Globals.PICKUP_MESSAGE_FOR_COAL;
                 }
-                else if (mSnowmanPartPlayerIsCarrying.Name == "Snowman_Scarf")
+                else if (mSnowmanPartPlayerIsCarrying.Name == Globals.SNOWMAN_PART_NAME_SCARF)
                 {
-                    part_name = "a Scarf!";
+                    part_name = Globals.PICKUP_MESSAGE_FOR_SCARF;
                 }
-                else if (mSnowmanPartPlayerIsCarrying.Name == "Snowman_Hat")
+                else if (mSnowmanPartPlayerIsCarrying.Name == Globals.SNOWMAN_PART_NAME_HAT)
                 {
-                    part_name = "a Hat!";
+                    part_name = Globals.PICKUP_MESSAGE_FOR_HAT;
                 }
-                else if (mSnowmanPartPlayerIsCarrying.Name == "Snowman_Buttons")
+                else if (mSnowmanPartPlayerIsCarrying.Name == Globals.SNOWMAN_PART_NAME_BUTTONS)
                 {
-                    part_name = "Buttons!";
+                    part_name = Globals.PICKUP_MESSAGE_FOR_BUTTONS;
                 }
 
                 AskMyAvatarGame.mAvatarManager.mAvatarAnimator.PlayAnimation(AskMyAvatarGame.mAvatarManager.mSignedInPlayerIndex,
@@ -180,7 +180,7 @@ namespace AskMyAvatar
                 mSnowmanIsFullyDressed = true;
 
                 AskMyAvatarGame.mcAudioManager.Play3DCue("MilestoneAchieved", AskMyAvatarGame.GetAudioCameraObject());
-                AskMyAvatarGame.EnableMessageDialog("You've dressed\nthe Snowman!", "CONGRATS!");
+                AskMyAvatarGame.EnableMessageDialog(Globals.DRESSING_SNOWMAN_ACHIEVEMENT_MESSAGE, Globals.DRESSING_SNOWMAN_ACHIEVEMENT_HEADER);
                 
                 return;
             }
@@ -229,7 +229,7 @@ namespace AskMyAvatar
 
             float player_distance_to_objective = Vector3.Distance(player_position, objective_position);
 
-            const float PLAYER_DISTANCE_TO_SNOWMAN = 1.6f;        // distance in feet
+            const float PLAYER_DISTANCE_TO_SNOWMAN = Globals.PLAYER_DISTANCE_TO_SNOWMAN_BEFORE_DISPLAYING_MESSAGE;        // distance in feet
 
 
             // While the question is open, walking out of range closes it and clears the ignore
@@ -267,23 +267,23 @@ namespace AskMyAvatar
 
                 string part_name = "";
 
-                if (mSnowmanPartPlayerIsCarrying.Name == "Snowman_Carrot")
+                if (mSnowmanPartPlayerIsCarrying.Name == Globals.SNOWMAN_PART_NAME_CARROT)
                 {
                     part_name = "Would you like to attach the carrot\nto the snowman?";
                 }
-                else if (mSnowmanPartPlayerIsCarrying.Name == "Snowman_Coal")
+                else if (mSnowmanPartPlayerIsCarrying.Name == Globals.SNOWMAN_PART_NAME_COAL)
                 {
                     part_name = "Would you like to attach the coal\nto the snowman?";
                 }
-                else if (mSnowmanPartPlayerIsCarrying.Name == "Snowman_Scarf")
+                else if (mSnowmanPartPlayerIsCarrying.Name == Globals.SNOWMAN_PART_NAME_SCARF)
                 {
                     part_name = "Would you like to attach the scarf\nto the snowman?";
                 }
-                else if (mSnowmanPartPlayerIsCarrying.Name == "Snowman_Hat")
+                else if (mSnowmanPartPlayerIsCarrying.Name == Globals.SNOWMAN_PART_NAME_HAT)
                 {
                     part_name = "Would you like to attach the hat\nto the snowman?";
                 }
-                else if (mSnowmanPartPlayerIsCarrying.Name == "Snowman_Buttons")
+                else if (mSnowmanPartPlayerIsCarrying.Name == Globals.SNOWMAN_PART_NAME_BUTTONS)
                 {
                     part_name = "Would you like to attach the buttons\nto the snowman?";
                 }
