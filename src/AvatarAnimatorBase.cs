@@ -210,28 +210,24 @@ namespace AskMyAvatar
         /// </summary>
         public bool PlayRandomIdle(int avatar_index)
         {
-            bool anim_worked = false;
             if (mAvatarManagerBase.mAvatars.Count == 0)
             {
                 return false;
             }
             AnimationType rand_anim = GetRandomIdle(avatar_index);
-            anim_worked=PlayAnimation(avatar_index, rand_anim, true);
-            return anim_worked;
+            return PlayAnimation(avatar_index, rand_anim, true);
         }
         /// <summary>
         /// Responses are flagged as non-idle, so they are allowed to replace a running idle.
         /// </summary>
         public bool PlayRandomResponse(int avatar_index)
         {
-            bool anim_worked = false;
             if (mAvatarManagerBase.mAvatars.Count == 0)
             {
                 return false;
             }
             AnimationType rand_anim = GetRandomResponse(avatar_index);
-            anim_worked = PlayAnimation(avatar_index, rand_anim, false);
-            return anim_worked;
+            return PlayAnimation(avatar_index, rand_anim, false);
         }
         /// <summary>
         /// This routes through mAvatarAnimator rather than this instance directly. It returns true

@@ -668,8 +668,7 @@ namespace AskMyAvatar
                     }
                 }
 
-                string s = questions_info.Substring(index1, 1);
-                int answer = int.Parse(s);
+                int answer = int.Parse(questions_info.Substring(index1, 1));
 
                 // Only states 0 to 3 exist in eQuestionState, so any other digit is written as 0
                 // (not displayed). A non-digit character makes int.Parse throw before this check.

@@ -176,10 +176,8 @@ namespace AskMyAvatar
                 LINE_INTERVALS = 32;
             }
 
-            int width = AskMyAvatarGame.CalculateHeightBasedOnResolution_ForHighResTextures(mScoreboardTexture.Height);
-            int height = AskMyAvatarGame.CalculateWidthBasedOnResolution_ForHighResTextures(mScoreboardTexture.Width);
-            mTextureWidth = height;
-            mTextureHeight = width;
+            mTextureHeight = AskMyAvatarGame.CalculateHeightBasedOnResolution_ForHighResTextures(mScoreboardTexture.Height);
+            mTextureWidth = AskMyAvatarGame.CalculateWidthBasedOnResolution_ForHighResTextures(mScoreboardTexture.Width);
         }
 
         //***********************************************************
@@ -265,11 +263,7 @@ namespace AskMyAvatar
         //***********************************************************
         public bool Update(GameTime game_time)
         {
-            bool result;
-
-            result = ProcessInput(game_time);
-
-            return result;
+            return ProcessInput(game_time);
         }
 
         //***********************************************************
@@ -650,8 +644,6 @@ namespace AskMyAvatar
         //***********************************************************
         bool ProcessInput(GameTime game_time)
         {
-            bool result;
-
             //*** Don't process while trying to fade in the game ***
             if (AskMyAvatarGame.IsFadingToBlack())
             {
@@ -663,9 +655,7 @@ namespace AskMyAvatar
 
             // The return value tells the caller whether to stay on this screen. Only Back returns
             // false.
-            result = ProcessInput_Scoreboards(game_time);
-
-            return result;
+            return ProcessInput_Scoreboards(game_time);
         }
 
         //***********************************************************
@@ -943,13 +933,13 @@ namespace AskMyAvatar
 
                 // _DATA
                 draw_string = "DATA";
-                posToDraw = new Vector2((float)(column4PosX), (float)(headerY));
+                posToDraw = new Vector2(column4PosX, headerY);
                 spriteMeasure = header_font.MeasureString(draw_string);
 
                 // Subtracting the measured size right-aligns the text on the column anchor. Y is
                 // then restored so the header stays on the shared header line.
                 posToDraw -= spriteMeasure;
-                posToDraw.Y = (float)(headerY);
+                posToDraw.Y = headerY;
 
 
                 AskMyAvatarGame.DrawStringWithShadow(sprite_batch, header_font, draw_string, posToDraw, dark_red_color);
@@ -1005,7 +995,7 @@ namespace AskMyAvatar
                         }
 
                         //*** Draw Column 1***
-                        posToDraw = new Vector2((int)column1PosX, posY);
+                        posToDraw = new Vector2(column1PosX, posY);
 
                         // This shows the rank stored on the entry during the page fill, not its
                         // position on this page.
@@ -1025,7 +1015,7 @@ namespace AskMyAvatar
 
 
                         //*** Draw column 2 ***
-                        posToDraw = new Vector2((int)column2PosX, posY);
+                        posToDraw = new Vector2(column2PosX, posY);
 
                         try
                         {
@@ -1040,7 +1030,7 @@ namespace AskMyAvatar
                         int percentAnswered = AskMyAvatarGame.mPlayField.mQuestionManager.CalculateNumQuestionsAnswered(string_info);
                         string draw_string2 = percentAnswered.ToString();
 
-                        posToDraw = new Vector2((int)column3PosX, posY);
+                        posToDraw = new Vector2(column3PosX, posY);
 
                         try
                         {
@@ -1182,15 +1172,15 @@ namespace AskMyAvatar
                     return;
                 }
 
-                posToDraw = new Vector2((int)column1PosX, posY);
+                posToDraw = new Vector2(column1PosX, posY);
 
                 // Shows the question number starting at 1, while i stays a zero-based index.
-                draw_string = ((int)(i + 1)).ToString(System.Globalization.CultureInfo.CurrentCulture);
+                draw_string = (i + 1).ToString(System.Globalization.CultureInfo.CurrentCulture);
                 AskMyAvatarGame.RemoveUnsupportedCharsFromString(ref draw_string);
                 AskMyAvatarGame.DrawStringWithShadow(sprite_batch, font, draw_string, posToDraw, dark_red_color);
 
                 //**  Question Text
-                posToDraw = new Vector2((int)column2PosX, posY);
+                posToDraw = new Vector2(column2PosX, posY);
 
                 draw_string = AskMyAvatarGame.mPlayField.mQuestionManager.GetQuestionFromIndex(i, false, false);
 
@@ -1283,7 +1273,7 @@ namespace AskMyAvatar
 
             // Subtracting half the measured width centres each line on LOCK_MESSAGE_X. The second
             // line is measured on its own so that it centres independently.
-            str_to_draw_pos.X = (float)(str_to_draw_pos.X - (string_measurement.X/2));
+            str_to_draw_pos.X = str_to_draw_pos.X - (string_measurement.X/2);
 
             AskMyAvatarGame.DrawStringWithShadow(sprite_batch, AskMyAvatarGame.mcFont_18, msg1, str_to_draw_pos, Color.White);
 
@@ -1293,7 +1283,7 @@ namespace AskMyAvatar
 
             str_to_draw_pos = new Vector2((float)posX, (float)posY);
             string_measurement = AskMyAvatarGame.mcFont_18.MeasureString(msg2);
-            str_to_draw_pos.X = (float)(str_to_draw_pos.X - (string_measurement.X/2));
+            str_to_draw_pos.X = str_to_draw_pos.X - (string_measurement.X/2);
             AskMyAvatarGame.DrawStringWithShadow(sprite_batch, AskMyAvatarGame.mcFont_18, msg2, str_to_draw_pos, Color.White);
         }
 
