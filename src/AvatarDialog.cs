@@ -536,7 +536,7 @@ namespace AskMyAvatar
             return (mCurrentMessageText);
         }
 
-        public Texture2D GetmMessageDialogTexture()
+        public Texture2D GetAvatarDialogTexture()
         {
             return (mAvatarDialogBackground);
         }

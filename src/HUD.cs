@@ -27,7 +27,7 @@ namespace AskMyAvatar
   float	ONLINE_DEBUG_MESSAGE_POS_Y	= 0.83f;
   
   AskMyAvatarGame	askmyavatar_game;
-  PlayField				mArcadeRoom;
+  PlayField				mPlayField;
   SpriteFont			mFontToUse_1;
   SpriteFont			mFontToUse_2;
 
@@ -44,11 +44,11 @@ namespace AskMyAvatar
 		}
     
 
-    public void	Initialize( AskMyAvatarGame askmyavatar, PlayField	arcade_room )
+    public void	Initialize( AskMyAvatarGame askmyavatar, PlayField	playfield )
 		{
 		this.AskMyAvatarGame = askmyavatar;
 
-		mArcadeRoom				= arcade_room;
+		mPlayField				= playfield;
 
 		Init();
 		}

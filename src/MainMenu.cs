@@ -114,7 +114,7 @@ namespace AskMyAvatar
             }
             else if (line == MENU_ASK_A_QUESTION)
             {
-                AskMyAvatarGame.mPlayField.mQuestionManager.PromptForKeyCode();
+                AskMyAvatarGame.mPlayField.mQuestionManager.PromptForQuestion();
             }
             else if (line == MENU_BUY_GAME && AskMyAvatarGame.CanUserBuyGame())
             {

@@ -382,26 +382,26 @@ namespace AskMyAvatar
 			SpriteFont the_font = AskMyAvatarGame.mcFont_18;
 			int x = (int) ( tex_x + (tex_width * HEADER_POSITION_X) );
 			int y = (int) ( tex_y + (tex_height * HEADER_POSITION_Y) );
-			string backgroundString = "MENU";
+			string display_string = "MENU";
 			Vector2 pos = new Vector2(x, y);
 			// Width is measured with the font the header is drawn with, so it centres on x.
-			Vector2 dims = the_font.MeasureString( backgroundString );
+			Vector2 dims = the_font.MeasureString( display_string );
 			pos.X -= dims.X / 2.0f;
 			AskMyAvatarGame.DrawStringWithShadow( sprite_batch, 
 												 the_font,
-												 backgroundString,
+												 display_string,
 												 pos,
 												 font_color);
 
 			x = (int) ( tex_x + (tex_width * INFO_POSITION_X) );
 			y = (int) ( tex_y + (tex_height * INFO_POSITION_Y) );
-			backgroundString = "What would you like to do?";
+			display_string = "What would you like to do?";
 			pos = new Vector2(x, y);
-			dims = AskMyAvatarGame.mcFont_12.MeasureString( backgroundString );
+			dims = AskMyAvatarGame.mcFont_12.MeasureString( display_string );
 			pos.X -= dims.X / 2.0f;
 			AskMyAvatarGame.DrawStringWithShadow( sprite_batch, 
 												 AskMyAvatarGame.mcFont_12,
-												 backgroundString,
+												 display_string,
 												 pos,
 												 font_color);
 

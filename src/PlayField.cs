@@ -429,7 +429,7 @@ namespace AskMyAvatar
             // check the environment objects
             foreach (SceneEntity scene_object in AskMyAvatarGame.mEnvironmentManager.mEnvironment_1.mSceneObjectsForAvatarCollision)
             {
-                SceneObject m = (SceneObject)scene_object;
+                SceneObject scene_obj = (SceneObject)scene_object;
                 
                 // skip trees
                 if (scene_object.Name == "Tree")
@@ -442,7 +442,7 @@ namespace AskMyAvatar
                 // Hits at zero distance, from a ray starting inside a box, are ignored.
                 if (intersects != null && intersects > 0.0f && intersects < MIN_DISTANCE_FOR_COLLISION_CHECK)
                 {
-                    scene_object_collided_with = m;
+                    scene_object_collided_with = scene_obj;
 
                     return true;
                 }
@@ -515,8 +515,8 @@ namespace AskMyAvatar
                     // The Lerp amount is elapsed milliseconds, for example 16 at 60 fps, so it is
                     // far above 1. Lerp then overshoots past the target, and the result is
                     // renormalised.
-                    float seconds = game_time.ElapsedGameTime.Milliseconds * 1.0f;
-                    Vector3 new_direction = Vector3.Lerp(avatar_helper.mSunburnsAvatarObject.World.Forward, direction, seconds);
+                    float lerp_amount = game_time.ElapsedGameTime.Milliseconds * Globals.AVATAR_ROTATION_SPEED_WHEN_FACING_PLAYER;
+                    Vector3 new_direction = Vector3.Lerp(avatar_helper.mSunburnsAvatarObject.World.Forward, direction, lerp_amount);
                     new_direction = Vector3.Normalize(new_direction);
                     // Y is cleared after normalising, so the vector can be slightly shorter than
                     // unit length when the forward vector had a vertical part.
@@ -833,16 +833,15 @@ namespace AskMyAvatar
                 mHotSquare.mSpin = 360.0f + mHotSquare.mSpin;
             }
 
-            RenderableMesh glow_sphere_mesh = mHotSquare.mSceneObj.RenderableMeshes[0];
+            RenderableMesh hot_square_mesh = mHotSquare.mSceneObj.RenderableMeshes[0];
             Matrix pos_matrix = Matrix.CreateTranslation(mHotSquare.mPosition);
 
             // Turns the square model about -90 degrees on X so it lies flat before the spin is
             // applied around Y.
             Matrix rot_matrix = Matrix.CreateRotationX(-1.57f);
             rot_matrix *= Matrix.CreateRotationY(MathHelper.ToRadians(mHotSquare.mSpin));
-            Matrix temp_mtx = rot_matrix;
 
-            glow_sphere_mesh.MeshToObject = temp_mtx * pos_matrix;
+            hot_square_mesh.MeshToObject = rot_matrix * pos_matrix;
             // Bounds are recalculated because the mesh transform changed, not the object's World.
             mHotSquare.mSceneObj.CalculateBounds();
         }

@@ -319,7 +319,7 @@ namespace AskMyAvatar
         }
 
 
-        public void PromptForKeyCode()
+        public void PromptForQuestion()
         {
             // Don't show another request if one is already present.
             if (Guide.IsVisible == false)

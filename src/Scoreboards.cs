@@ -914,7 +914,7 @@ namespace AskMyAvatar
 
 
                 // Draw an outline and header
-                Color dark_red_color = Color.White;
+                Color text_color = Color.White;
 
                 // Header
                 float headerY = (AskMyAvatarGame.gScreenSize_Height * SCOREBOARD_HEADER_POS_Y);
@@ -923,13 +923,13 @@ namespace AskMyAvatar
 
                 // _GAMERTAG
                 draw_string = "GAMERTAG";
-                posToDraw = new Vector2((float)(column2PosX), (float)(headerY));
-                AskMyAvatarGame.DrawStringWithShadow(sprite_batch, header_font, draw_string, posToDraw, dark_red_color);
+                posToDraw = new Vector2(column2PosX, headerY);
+                AskMyAvatarGame.DrawStringWithShadow(sprite_batch, header_font, draw_string, posToDraw, text_color);
 
                 // _ANSWERED
                 draw_string = "ANSWERED";
-                posToDraw = new Vector2((float)(column3PosX), (float)(headerY));
-                AskMyAvatarGame.DrawStringWithShadow(sprite_batch, header_font, draw_string, posToDraw, dark_red_color);
+                posToDraw = new Vector2(column3PosX, headerY);
+                AskMyAvatarGame.DrawStringWithShadow(sprite_batch, header_font, draw_string, posToDraw, text_color);
 
                 // _DATA
                 draw_string = "DATA";
@@ -942,7 +942,7 @@ namespace AskMyAvatar
                 posToDraw.Y = headerY;
 
 
-                AskMyAvatarGame.DrawStringWithShadow(sprite_batch, header_font, draw_string, posToDraw, dark_red_color);
+                AskMyAvatarGame.DrawStringWithShadow(sprite_batch, header_font, draw_string, posToDraw, text_color);
 
 
                 //*** Header Debug Line ***
@@ -984,14 +984,14 @@ namespace AskMyAvatar
 
                         gamertag = filledInPage[i].Gamertag;
 
-                        dark_red_color = Color.White;
+                        text_color = Color.White;
 
                         // In Find Me view only, the signed-in gamer's own row is highlighted in
                         // yellow.
                         if ((gamertag == AskMyAvatarGame.GetSignedInGamerTag()) &&
                             (mFilterState == FilterActions.SCOREBOARD_FILTER_FIND_ME))
                         {
-                            dark_red_color = Color.Yellow;
+                            text_color = Color.Yellow;
                         }
 
                         //*** Draw Column 1***
@@ -1006,11 +1006,11 @@ namespace AskMyAvatar
 
                         try
                         {
-                            AskMyAvatarGame.DrawStringWithShadow(sprite_batch, font, rank, posToDraw, dark_red_color);
+                            AskMyAvatarGame.DrawStringWithShadow(sprite_batch, font, rank, posToDraw, text_color);
                         }
                         catch
                         {
-                            AskMyAvatarGame.DrawStringWithShadow(sprite_batch, font, "???", posToDraw, dark_red_color);
+                            AskMyAvatarGame.DrawStringWithShadow(sprite_batch, font, "???", posToDraw, text_color);
                         }
 
 
@@ -1019,26 +1019,26 @@ namespace AskMyAvatar
 
                         try
                         {
-                            AskMyAvatarGame.DrawStringWithShadow(sprite_batch, font, gamertag, posToDraw, dark_red_color);
+                            AskMyAvatarGame.DrawStringWithShadow(sprite_batch, font, gamertag, posToDraw, text_color);
                         }
                         catch 
                         {
-                            AskMyAvatarGame.DrawStringWithShadow(sprite_batch, font, "???", posToDraw, dark_red_color);
+                            AskMyAvatarGame.DrawStringWithShadow(sprite_batch, font, "???", posToDraw, text_color);
                         }
 
                         //*** Draw column 3 ***
-                        int percentAnswered = AskMyAvatarGame.mPlayField.mQuestionManager.CalculateNumQuestionsAnswered(string_info);
-                        string draw_string2 = percentAnswered.ToString();
+                        int numAnswered = AskMyAvatarGame.mPlayField.mQuestionManager.CalculateNumQuestionsAnswered(string_info);
+                        string draw_string2 = numAnswered.ToString();
 
                         posToDraw = new Vector2(column3PosX, posY);
 
                         try
                         {
-                            AskMyAvatarGame.DrawStringWithShadow(sprite_batch, font, draw_string2, posToDraw, dark_red_color);
+                            AskMyAvatarGame.DrawStringWithShadow(sprite_batch, font, draw_string2, posToDraw, text_color);
                         }
                         catch 
                         {
-                            AskMyAvatarGame.DrawStringWithShadow(sprite_batch, font, "???", posToDraw, dark_red_color);
+                            AskMyAvatarGame.DrawStringWithShadow(sprite_batch, font, "???", posToDraw, text_color);
                         }
 
                         posY = posY + LINE_INTERVALS;
@@ -1112,24 +1112,24 @@ namespace AskMyAvatar
             int column4PosX = (int)(posX + mTextureWidth * SCOREBOARD_NO_RESPONSES_POS_X);
 
             //*** Draw Column 2 -- Header Text ***
-            Color dark_red_color = Color.White;
+            Color text_color = Color.White;
             posY = AskMyAvatarGame.gScreenSize_Height * SCOREBOARD_HEADER_POS_Y;
 
 
             // _QUESTION
             draw_string = "QUESTION";
-            posToDraw = new Vector2((float)(column2PosX), (float)(posY));
-            AskMyAvatarGame.DrawStringWithShadow(sprite_batch, AskMyAvatarGame.mcFont_18, draw_string, posToDraw, dark_red_color);
+            posToDraw = new Vector2(column2PosX, posY);
+            AskMyAvatarGame.DrawStringWithShadow(sprite_batch, AskMyAvatarGame.mcFont_18, draw_string, posToDraw, text_color);
 
             // _YES
             draw_string = "YES";
-            posToDraw = new Vector2((float)(column3PosX), (float)(posY));
-            AskMyAvatarGame.DrawStringWithShadow(sprite_batch, AskMyAvatarGame.mcFont_18, draw_string, posToDraw, dark_red_color);
+            posToDraw = new Vector2(column3PosX, posY);
+            AskMyAvatarGame.DrawStringWithShadow(sprite_batch, AskMyAvatarGame.mcFont_18, draw_string, posToDraw, text_color);
 
             // _NO
             draw_string = "NO";
-            posToDraw = new Vector2((float)(column4PosX), (float)(posY));
-            AskMyAvatarGame.DrawStringWithShadow(sprite_batch, AskMyAvatarGame.mcFont_18, draw_string, posToDraw, dark_red_color);
+            posToDraw = new Vector2(column4PosX, posY);
+            AskMyAvatarGame.DrawStringWithShadow(sprite_batch, AskMyAvatarGame.mcFont_18, draw_string, posToDraw, text_color);
 
             //*** Header Debug Line ***
             float tempPosX = (AskMyAvatarGame.gScreenSize_Width * SCOREBOARD_TEXTURE_POS_X);
@@ -1154,8 +1154,8 @@ namespace AskMyAvatar
 
 
             // Increment count
-            int columnCount_XX = 0;
-            int columnCount_XN = 0;
+            int yesResponsesCount = 0;
+            int noResponsesCount = 0;
             int percentSameAsYou = 0;
 
             // Shift down the display below the header
@@ -1177,48 +1177,48 @@ namespace AskMyAvatar
                 // Shows the question number starting at 1, while i stays a zero-based index.
                 draw_string = (i + 1).ToString(System.Globalization.CultureInfo.CurrentCulture);
                 AskMyAvatarGame.RemoveUnsupportedCharsFromString(ref draw_string);
-                AskMyAvatarGame.DrawStringWithShadow(sprite_batch, font, draw_string, posToDraw, dark_red_color);
+                AskMyAvatarGame.DrawStringWithShadow(sprite_batch, font, draw_string, posToDraw, text_color);
 
                 //**  Question Text
                 posToDraw = new Vector2(column2PosX, posY);
 
                 draw_string = AskMyAvatarGame.mPlayField.mQuestionManager.GetQuestionFromIndex(i, false, false);
 
-                AskMyAvatarGame.DrawStringWithShadow(sprite_batch, font, draw_string, posToDraw, dark_red_color);
+                AskMyAvatarGame.DrawStringWithShadow(sprite_batch, font, draw_string, posToDraw, text_color);
 
 
                 //***Draw Column 3 -- Yes Responses
-                percentSameAsYou = AskMyAvatarGame.GetPercentageOfSameResponses(i, QuestionManager.eQuestionState.QUESTION_STATE__RESPONSE_YES, out columnCount_XX);
+                percentSameAsYou = AskMyAvatarGame.GetPercentageOfSameResponses(i, QuestionManager.eQuestionState.QUESTION_STATE__RESPONSE_YES, out yesResponsesCount);
                 draw_string = percentSameAsYou.ToString();
-                dark_red_color = Color.White;
+                text_color = Color.White;
                 // Any nonzero percentage of matching responses is shown in red, and zero stays
                 // white.
                 if (percentSameAsYou > 0)
                 {
-                    dark_red_color = Color.Red;
+                    text_color = Color.Red;
                 }
-                posToDraw = new Vector2((int)column3PosX, posY);
-                AskMyAvatarGame.DrawStringWithShadow(sprite_batch, font, draw_string, posToDraw, dark_red_color);
+                posToDraw = new Vector2(column3PosX, posY);
+                AskMyAvatarGame.DrawStringWithShadow(sprite_batch, font, draw_string, posToDraw, text_color);
 
 
                 //***Draw Column 4 -- Responses
                 {
-                    percentSameAsYou = AskMyAvatarGame.GetPercentageOfSameResponses(i, QuestionManager.eQuestionState.QUESTION_STATE__RESPONSE_NO, out columnCount_XN);
+                    percentSameAsYou = AskMyAvatarGame.GetPercentageOfSameResponses(i, QuestionManager.eQuestionState.QUESTION_STATE__RESPONSE_NO, out noResponsesCount);
                     draw_string = percentSameAsYou.ToString();
-                    dark_red_color = Color.White;
+                    text_color = Color.White;
                     if (percentSameAsYou > 0)
                     {
-                        dark_red_color = Color.Red;
+                        text_color = Color.Red;
                     }
 
-                    posToDraw = new Vector2((int)column4PosX, posY);
-                    AskMyAvatarGame.DrawStringWithShadow(sprite_batch, font, draw_string, posToDraw, dark_red_color);
+                    posToDraw = new Vector2(column4PosX, posY);
+                    AskMyAvatarGame.DrawStringWithShadow(sprite_batch, font, draw_string, posToDraw, text_color);
 
                 }
 
 
 
-                dark_red_color = Color.White;
+                text_color = Color.White;
 
                 posY = posY + LINE_INTERVALS;
             }

@@ -265,31 +265,31 @@ namespace AskMyAvatar
             {
                 AskMyAvatarGame.SetCameraFOVToReach_QUESTIONS(game_time);
 
-                string part_name = "";
+                string attach_message = "";
 
                 if (mSnowmanPartPlayerIsCarrying.Name == Globals.SNOWMAN_PART_NAME_CARROT)
                 {
-                    part_name = "Would you like to attach the carrot\nto the snowman?";
+                    attach_message = Globals.ATTACH_MESSAGE_FOR_CARROT;
                 }
                 else if (mSnowmanPartPlayerIsCarrying.Name == Globals.SNOWMAN_PART_NAME_COAL)
                 {
-                    part_name = "Would you like to attach the coal\nto the snowman?";
+                    attach_message = Globals.ATTACH_MESSAGE_FOR_COAL;
                 }
                 else if (mSnowmanPartPlayerIsCarrying.Name == Globals.SNOWMAN_PART_NAME_SCARF)
                 {
-                    part_name = "Would you like to attach the scarf\nto the snowman?";
+                    attach_message = Globals.ATTACH_MESSAGE_FOR_SCARF;
                 }
                 else if (mSnowmanPartPlayerIsCarrying.Name == Globals.SNOWMAN_PART_NAME_HAT)
                 {
-                    part_name = "Would you like to attach the hat\nto the snowman?";
+                    attach_message = Globals.ATTACH_MESSAGE_FOR_HAT;
                 }
                 else if (mSnowmanPartPlayerIsCarrying.Name == Globals.SNOWMAN_PART_NAME_BUTTONS)
                 {
-                    part_name = "Would you like to attach the buttons\nto the snowman?";
+                    attach_message = Globals.ATTACH_MESSAGE_FOR_BUTTONS;
                 }
                                         
                 
-                AskMyAvatarGame.EnableAvatarDialog(part_name, AvatarDialog.eDialogOwner.DIALOG_OWNER__SNOWMAN, -1);
+                AskMyAvatarGame.EnableAvatarDialog(attach_message, AvatarDialog.eDialogOwner.DIALOG_OWNER__SNOWMAN, AvatarManagerBase.INVALID_AVATAR_INDEX);
 
             }
 
