@@ -216,6 +216,9 @@ namespace AskMyAvatar.Tests
             {
                 AskMyAvatarGame game = test.Game;
                 test.ToPark();
+                // avatars that wander up would ask their own questions first
+                test.RunUntil(() => game.mAvatarManager.mAvatarLoader.mAvatarLoadingState == AvatarLoaderBase.eAvatarLoadingState.AVATAR_LOADING_STATE__DONE, 30.0f);
+                game.DisableAllAvatars_ExceptPlayer();
                 Snowman snowman = game.mPlayField.mSnowman;
                 SceneObject[] parts = { snowman.mCarrotObject, snowman.mCoalObject, snowman.mScarfObject, snowman.mHatObject, snowman.mButtonsObject };
                 Assert.All(parts, part => Assert.Equal(ObjectVisibility.None, part.Visibility));

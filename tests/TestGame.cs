@@ -45,6 +45,8 @@ namespace AskMyAvatar.Tests
             FieldInfo sound_system = typeof(SoundEffect).GetField("_systemState", BindingFlags.Static | BindingFlags.NonPublic);
             sound_system.SetValue(null, Enum.ToObject(sound_system.FieldType, 0));
             Game = new AskMyAvatarGame();
+            // one update a frame, also when the machine falls behind
+            Game.MaxElapsedTime = Game.TargetElapsedTime;
             Game.RunOneFrame();
         }
 
